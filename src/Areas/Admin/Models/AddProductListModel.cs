@@ -1,0 +1,8 @@
+using Nop.Web.Framework.Models;
+
+namespace MelveVo.Plugin.Marketplace.Walmart.Areas.Admin.Models
+{
+    public partial record AddProductListModel : BasePagedListModel<AddProductModel>
+    {
+    }
+}

@@ -1,0 +1,110 @@
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using Nop.Core.Domain.Catalog;
+using MelveVo.Plugin.Marketplace.Walmart.Domain;
+
+namespace MelveVo.Plugin.Marketplace.Walmart.Services;
+
+public partial class WalmartManager
+{
+        #region Products
+
+    public async Task<(Product product, ProductAttributeCombination combination)> FindProductByKeyAsync(
+        WalmartAccount account, string key)
+    {
+        if (string.IsNullOrWhiteSpace(key))
+            return (null, null);
+
+        Product matchedProduct = null;
+        ProductAttributeCombination matchedCombination = null;
+
+        switch (account.ProductKey)
+        {
+            case ProductKey.Gtin:
+                matchedProduct = await _productRepository.Table.Where(query => !query.Deleted && query.Gtin == key)
+                    .OrderBy(query => query.Id)
+                    .FirstOrDefaultAsync();
+
+                if (!IsMatchedProduct(matchedProduct))
+                {
+                    matchedCombination =
+                        await _productAttributeCombinationRepository.Table.Where(query =>
+                                query.Gtin == key)
+                            .OrderBy(query => query.Id)
+                            .FirstOrDefaultAsync();
+                }
+                break;
+            case ProductKey.ManufacturerPartNumber:
+                matchedProduct = await _productRepository.Table.Where(query =>
+                        !query.Deleted && query.ManufacturerPartNumber == key)
+                    .OrderBy(query => query.Id)
+                    .FirstOrDefaultAsync();
+
+                if (!IsMatchedProduct(matchedProduct))
+                {
+                    matchedCombination =
+                        await _productAttributeCombinationRepository.Table.Where(query =>
+                                query.ManufacturerPartNumber == key)
+                            .OrderBy(query => query.Id)
+                            .FirstOrDefaultAsync();
+                }
+                break;
+            case ProductKey.Id:
+                var keyParts = key.Split('-');
+
+                if (int.TryParse(keyParts[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out var productId))
+                    matchedProduct = await _productService.GetProductByIdAsync(productId);
+
+                if (keyParts.Length == 2 &&
+                    int.TryParse(keyParts[1], NumberStyles.Integer, CultureInfo.InvariantCulture,
+                        out var combinationId))
+                    matchedCombination =
+                        await _productAttributeService.GetProductAttributeCombinationByIdAsync(combinationId);
+
+                if (IsMatchedProduct(matchedProduct))
+                    return (matchedProduct, matchedCombination?.ProductId == matchedProduct.Id ? matchedCombination : null);
+
+                return (null, null);
+            default:
+                matchedProduct = await _productService.GetProductBySkuAsync(key);
+
+                if (!IsMatchedProduct(matchedProduct))
+                    matchedCombination = await _productAttributeService.GetProductAttributeCombinationBySkuAsync(key);
+                break;
+        }
+
+        if (IsMatchedProduct(matchedProduct))
+            return (matchedProduct, null);
+
+        if (matchedCombination is not null)
+        {
+            matchedProduct = await _productService.GetProductByIdAsync(matchedCombination.ProductId);
+
+            if (IsMatchedProduct(matchedProduct))
+                return (matchedProduct, matchedCombination);
+        }
+
+        //try getting combination by key that ends with its ID (e.g. "key-combinationId")
+        var delimiterIndex = key.LastIndexOf('-');
+
+        if (delimiterIndex > 0 && int.TryParse(key.Substring(delimiterIndex + 1), NumberStyles.Integer,
+                CultureInfo.InvariantCulture, out var combinationId2))
+        {
+            var (matchedProduct2, _) = await FindProductByKeyAsync(account, key.Substring(0, delimiterIndex));
+
+            if (matchedProduct2 is not null)
+            {
+                matchedCombination =
+                    await _productAttributeService.GetProductAttributeCombinationByIdAsync(combinationId2);
+
+                if (matchedProduct2.Id == matchedCombination?.ProductId)
+                    return (matchedProduct2, matchedCombination);
+            }
+        }
+
+        return (null, null);
+    }
+
+        #endregion
+    }
