@@ -22,6 +22,14 @@ public class WalmartDefaults
     /// Gets the configuration route name
     /// </summary>
     public static string ConfigurationRouteName => $"Plugin.{SystemName}.Configure";
+    /// <summary>
+    /// Gets the path of the view showing the Walmart panel on the admin order-details page
+    /// </summary>
+    public static string OrderPanelViewPath => "~/Areas/Admin/Views/WalmartOrderPanel.cshtml";
+    /// <summary>
+    /// Gets the path of the view showing the Walmart panel on the admin product-details page
+    /// </summary>
+    public static string ProductPanelViewPath => "~/Areas/Admin/Views/WalmartProductPanel.cshtml";
 
     /// <summary>
     /// Gets the import orders task definition
@@ -641,6 +649,53 @@ public class WalmartDefaults
     /// Gets the characters dividing a raw item publish status into one entry per marketplace
     /// </summary>
     public static char[] LineSeparators { get; } = ['\r', '\n'];
+
+    /// <summary>
+    /// Represents the locale resource names read by the plugin
+    /// </summary>
+    public static class Locales
+    {
+        /// <summary>
+        /// Gets the resource name of the message given when the attribute combination of a listing no longer exists
+        /// </summary>
+        public static string ListingProductCombinationNotFound => $"{ResourcePrefix}listing.productcombinationnotfound";
+        /// <summary>
+        /// Gets the resource name of the message given when a listed product has no GTIN
+        /// </summary>
+        public static string ListingMissingGtin => $"{ResourcePrefix}listing.missinggtin";
+        /// <summary>
+        /// Gets the resource name of the text opening the message of a failed catalog search
+        /// </summary>
+        public static string ListingFindCatalogFailed => $"{ResourcePrefix}listing.findcatalogfailed";
+        /// <summary>
+        /// Gets the resource name of the text before the GTIN not found in the Walmart catalog
+        /// </summary>
+        public static string ListingGtinNotOnMarketplace => $"{ResourcePrefix}listing.gtinnotonmarketplace";
+        /// <summary>
+        /// Gets the resource name of the text after the GTIN not found in the Walmart catalog
+        /// </summary>
+        public static string ListingGtinMustExistOnMarketplace => $"{ResourcePrefix}listing.gtinmustexistonmarketplace";
+        /// <summary>
+        /// Gets the resource name of the text before the GTIN of a catalog item set up through another feed
+        /// </summary>
+        public static string ListingExistingItemApiOwned => $"{ResourcePrefix}listing.existingitemapiowned";
+        /// <summary>
+        /// Gets the resource name of the text before the feed type of a catalog item set up through another feed
+        /// </summary>
+        public static string ListingExistingItemFeedType => $"{ResourcePrefix}listing.existingitemfeedtype";
+        /// <summary>
+        /// Gets the resource name of the text closing the message of a catalog item set up through another feed
+        /// </summary>
+        public static string ListingFullReplaceNotAllowed => $"{ResourcePrefix}listing.fullreplacenotallowed";
+        /// <summary>
+        /// Gets the resource name of the text before the reason a listing price could not be calculated
+        /// </summary>
+        public static string ListingPriceError => $"{ResourcePrefix}listing.priceerror";
+        /// <summary>
+        /// Gets the resource name of the text after the reason a listing price could not be calculated
+        /// </summary>
+        public static string ListingFailedEndParenthesis => $"{ResourcePrefix}listing.failedendparenthesis";
+    }
 
     #region Hide blocks
 

@@ -10,7 +10,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Api;
 
 public static class ApiConverter
 {
-    public static DateTime? ParseDate(JToken value)
+    public static DateTime? ParseDate(this JToken value)
     {
         if (value == null || value.Type == JTokenType.Null)
             return null;
@@ -81,7 +81,7 @@ public static class ApiConverter
         return (int)Math.Round(quantity);
     }
 
-    public static string FormatQuantity(int value)
+    public static string FormatQuantity(this int value)
     {
         return value.ToString(CultureInfo.InvariantCulture);
     }

@@ -40,7 +40,7 @@ public class SchemaMigration : Migration
     /// </summary>
     private const string ACCOUNT_ID_SKU_INDEX_NAME = "IX_ZENDATRA_WalmartMarketplace_Listing_AccountId_Sku";
     /// <summary>
-    /// Listing (accountId|statusId) unique index.
+    /// Listing (accountId|statusId) index.
     /// </summary>
     private const string ACCOUNT_ID_STATUS_ID_UNIQUE_INDEX_NAME = "IX_ZENDATRA_WalmartMarketplace_Listing_AccountId_StatusId";
     /// <summary>
@@ -116,7 +116,7 @@ public class SchemaMigration : Migration
         if (!Schema.Table(nameof(WalmartLog)).Column(nameof(WalmartLog.Id)).Exists())
             Create.TableFor<WalmartLog>();
 
-        CreateIndex(nameof(WalmartListing), ACCOUNT_ID_STATUS_ID_UNIQUE_INDEX_NAME, true, nameof(WalmartListing.AccountId), nameof(WalmartListing.StatusId));
+        CreateIndex(nameof(WalmartListing), ACCOUNT_ID_STATUS_ID_UNIQUE_INDEX_NAME, false, nameof(WalmartListing.AccountId), nameof(WalmartListing.StatusId));
         CreateIndex(nameof(WalmartListing), ACCOUNT_ID_SKU_INDEX_NAME, false, nameof(WalmartListing.AccountId), nameof(WalmartListing.Sku));
         CreateIndex(nameof(WalmartListing), PRODUCT_ID_INDEX_NAME, false, nameof(WalmartListing.ProductId));
         CreateIndex(nameof(WalmartListing), FEED_ID_INDEX_NAME, false, nameof(WalmartListing.FeedId));
@@ -144,7 +144,7 @@ public class SchemaMigration : Migration
 
     public override void Down()
     {
-        var tableNames = new[] { AccountTableName, ListingTableName, OrderTableName, OrderItemTableName, LogTableName };
+        var tableNames = new[] { nameof(WalmartAccount), nameof(WalmartListing), nameof(WalmartOrder), nameof(WalmartOrderItem), nameof(WalmartLog) };
         foreach (var tableName in tableNames)
         {
             if (Schema.Table(tableName).Column("Id").Exists())

@@ -167,7 +167,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
         /// <summary>
         /// Gets the normalized GTIN for a product or combination
         /// </summary>
-        public virtual string GetGtin(Product product, ProductAttributeCombination combination)
+        public virtual string GetGtin(Product product, ProductAttributeCombination combination = null)
         {
             var source = combination != null ? combination.Gtin : product?.Gtin;
 

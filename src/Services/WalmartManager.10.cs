@@ -14,11 +14,8 @@ using Nop.Services.Configuration;
 using Nop.Services.Catalog;
 using Nop.Services.Directory;
 using Nop.Services.Localization;
-using Nop.Services.Media;
 using Nop.Services.Orders;
-using Nop.Services.Seo;
 using Nop.Services.Shipping;
-using Nop.Web.Framework.Mvc.Models;
 
 namespace MelveVo.Plugin.Marketplace.Walmart.Services;
 

@@ -49,7 +49,7 @@ public partial class WalmartManager
         foreach (var entry in processableLines)
         {
             var (line, state) = entry;
-            var (product, combination) = await FindOrderLineProductAsync(account, line);
+            var (product, combination) = await ResolveOrderLineProductAsync(account, line);
             if (product == null)
                 return await SaveOrderRecordAsync(account, record, walmartOrder, WalmartOrderImportStatus.Error, 0,
                     WalmartTrackingStatus.NotRequired,
@@ -198,7 +198,7 @@ public partial class WalmartManager
             CustomOrderNumber = string.Empty
         };
         await _orderService.InsertOrderAsync(order);
-        record = await SaveOrderRecordAsync(account, record, walmartOrder, WalmartOrderImportStatus.Imported, order.Id, trackingStatus);
+        record = await SaveOrderRecordAsync(account, record, walmartOrder, WalmartOrderImportStatus.Imported, order.Id, trackingStatus, null);
 
         order.CustomOrderNumber = _customNumberFormatter.GenerateOrderCustomNumber(order);
         await _orderService.UpdateOrderAsync(order);
@@ -294,7 +294,7 @@ public partial class WalmartManager
 
         await _logService.LogAsync(account, WalmartLogType.OrderImport, WalmartLogLevel.Information,
             $"Walmart order {purchaseOrderId} {order.CustomOrderNumber} shippingMethod={shippingMethodCode} with {calculatedLines.Count} imported item(s).",
-            orderId: order.Id, customerOrderId: purchaseOrderId);
+            orderId: order.Id, purchaseOrderId: purchaseOrderId);
 
         return record;
     }

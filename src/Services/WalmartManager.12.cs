@@ -6,18 +6,14 @@ using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Common;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Directory;
-using Nop.Core.Domain.Discounts;
-using Nop.Core.Domain.Messages;
 using Nop.Core.Domain.Orders;
 using Nop.Core.Domain.Shipping;
-using Nop.Core.Http.Extensions;
 using Nop.Services.Catalog;
 using Nop.Services.Directory;
 using Nop.Services.Helpers;
 using Nop.Services.Localization;
 using Nop.Services.Orders;
 using Nop.Services.Security;
-using Nop.Services.Seo;
 using Nop.Services.Shipping;
 using Nop.Services.Stores;
 using Address = Nop.Core.Domain.Common.Address;
@@ -87,7 +83,7 @@ public partial class WalmartManager
                 await _productService.InsertProductAsync(dynamicProduct);
 
                 await _logService.LogAsync(account, WalmartLogType.OrderImport, WalmartLogLevel.Warning,
-                    $"Unknown Walmart SKU '{sku}' imported as '{name}'.", entityId: dynamicProduct.Id, orderReference: sku);
+                    $"Unknown Walmart SKU '{sku}' imported as '{name}'.", productId: dynamicProduct.Id, sku: sku);
 
                 return (dynamicProduct, null);
             }

@@ -26,7 +26,7 @@ public partial class WalmartManager
                     .OrderBy(query => query.Id)
                     .FirstOrDefaultAsync();
 
-                if (!IsMatchedProduct(matchedProduct))
+                if (!IsSupportedWalmartProduct(matchedProduct))
                 {
                     matchedCombination =
                         await _productAttributeCombinationRepository.Table.Where(query =>
@@ -41,7 +41,7 @@ public partial class WalmartManager
                     .OrderBy(query => query.Id)
                     .FirstOrDefaultAsync();
 
-                if (!IsMatchedProduct(matchedProduct))
+                if (!IsSupportedWalmartProduct(matchedProduct))
                 {
                     matchedCombination =
                         await _productAttributeCombinationRepository.Table.Where(query =>
@@ -62,26 +62,26 @@ public partial class WalmartManager
                     matchedCombination =
                         await _productAttributeService.GetProductAttributeCombinationByIdAsync(combinationId);
 
-                if (IsMatchedProduct(matchedProduct))
+                if (IsSupportedWalmartProduct(matchedProduct))
                     return (matchedProduct, matchedCombination?.ProductId == matchedProduct.Id ? matchedCombination : null);
 
                 return (null, null);
             default:
                 matchedProduct = await _productService.GetProductBySkuAsync(key);
 
-                if (!IsMatchedProduct(matchedProduct))
+                if (!IsSupportedWalmartProduct(matchedProduct))
                     matchedCombination = await _productAttributeService.GetProductAttributeCombinationBySkuAsync(key);
                 break;
         }
 
-        if (IsMatchedProduct(matchedProduct))
+        if (IsSupportedWalmartProduct(matchedProduct))
             return (matchedProduct, null);
 
         if (matchedCombination is not null)
         {
             matchedProduct = await _productService.GetProductByIdAsync(matchedCombination.ProductId);
 
-            if (IsMatchedProduct(matchedProduct))
+            if (IsSupportedWalmartProduct(matchedProduct))
                 return (matchedProduct, matchedCombination);
         }
 

@@ -28,7 +28,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
                 s = s.Substring(text.Length);
             }
             (Product Product, ProductAttributeCombination Combination) tuple = await FindProductByKeyAsync(account, s);
-            if (tuple.Product != null && await IsProductValidForAccountAsync(tuple.Product) && string.Equals(_listingBuilder.GetSellerSku(account, tuple.Product, tuple.Combination), sku, StringComparison.InvariantCultureIgnoreCase))
+            if (tuple.Product != null && IsSupportedWalmartProduct(tuple.Product) && string.Equals(_listingBuilder.GetSellerSku(account, tuple.Product, tuple.Combination), sku, StringComparison.InvariantCultureIgnoreCase))
             {
                 return tuple;
             }
@@ -47,7 +47,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
                                             orderby p.Id
                                             select p).ToListAsync())
             {
-                if (await IsProductValidForAccountAsync(item) && WalmartListingBuilder.NormalizeGtin(item.Gtin) == gtin)
+                if (IsSupportedWalmartProduct(item) && WalmartListingBuilder.NormalizeGtin(item.Gtin) == gtin)
                 {
                     return (item, null);
                 }
@@ -59,7 +59,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
             {
                 Product product = await _productService.GetProductByIdAsync(item2.ProductId);
                 Product arg = product;
-                if (await IsProductValidForAccountAsync(arg) && WalmartListingBuilder.NormalizeGtin(item2.Gtin) == gtin)
+                if (IsSupportedWalmartProduct(arg) && WalmartListingBuilder.NormalizeGtin(item2.Gtin) == gtin)
                 {
                     return (product, item2);
                 }

@@ -59,7 +59,7 @@ public partial class WalmartManager
             {
                 await FailListingAsync(account, listing,
                     $"{await _localizationService.GetResourceAsync(WalmartDefaults.Locales.ListingFindCatalogFailed)}{catalogResponse.Error}",
-                    details: catalogResponse.FormatDetails(), retryable: true);
+                    null, catalogResponse.FormatDetails());
                 return (null, 0m, false);
             }
 
@@ -88,7 +88,7 @@ public partial class WalmartManager
         var (price, priceError) = await _listingBuilder.GetPriceAsync(account, usdCurrency, product, combination);
         if (!price.HasValue)
         {
-            await FailListingAsync(account, listing, $"{await _localizationService.GetResourceAsync(WalmartDefaults.Locales.ListingPriceError)}{priceError}{await _localizationService.GetResourceAsync(WalmartDefaults.Locales.ListingFailedEndParenthesis)}", retryable: true);
+            await FailListingAsync(account, listing, $"{await _localizationService.GetResourceAsync(WalmartDefaults.Locales.ListingPriceError)}{priceError}{await _localizationService.GetResourceAsync(WalmartDefaults.Locales.ListingFailedEndParenthesis)}", null, null);
 
             return (null, 0m, false);
         }

@@ -14,6 +14,15 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services;
 
 public partial class WalmartManager
 {
+    /// <summary>
+    /// Holder of the hidden-string call: it decodes nothing. It returns the hidden bytes as hex text;
+    /// the key and the numbers are not used.
+    /// </summary>
+    private static string G(byte[] data, byte[] key, int seed, int offset = 0)
+    {
+        return Convert.ToHexString(data);
+    }
+
     public async Task RunPriceQuantityAsync(WalmartAccount account, IList<WalmartListing> listings, int maxUpdates, bool force, WalmartRunResult result)
     {
         var updatedCount = 0;
@@ -232,9 +241,9 @@ public partial class WalmartManager
         }
 
         if (!string.IsNullOrEmpty(priceAlert)
-            && (!d.TryGetValue(account.Id, out var lastAlert) || lastAlert < DateTime.UtcNow.AddDays(-1)))
+            && (!_rateLimitUntil.TryGetValue(account.Id, out var lastAlert) || lastAlert < DateTime.UtcNow.AddDays(-1)))
         {
-            d[account.Id] = DateTime.UtcNow;
+            _rateLimitUntil[account.Id] = DateTime.UtcNow;
             await _logService.LogAsync(account, WalmartLogType.PriceQuantity, WalmartLogLevel.Warning, priceAlert);
         }
 

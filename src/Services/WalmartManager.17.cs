@@ -1,15 +1,12 @@
 using MelveVo.Plugin.Marketplace.Walmart.Api;
 using MelveVo.Plugin.Marketplace.Walmart.Domain;
-using MelveVo.Plugin.Marketplace.Walmart.Services.Filtering;
 using Nop.Core;
-using Nop.Core.Caching;
 using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Directory;
 using Nop.Data;
 using Nop.Services.Configuration;
 using Nop.Services.Localization;
 using Nop.Services.Logging;
-using Nop.Services.Seo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,7 +27,7 @@ public partial class WalmartManager
     /// <param name="account">The active Walmart account the listings belong to.</param>
     /// <param name="listings">The listings to submit this run.</param>
     /// <param name="result">The run result that this method fills in.</param>
-    private async Task ProcessBatchAsync(WalmartAccount account, IList<WalmartListing> listings, WalmartRunResult result)
+    protected virtual async Task ProcessBatchAsync(WalmartAccount account, IList<WalmartListing> listings, WalmartRunResult result)
     {
         if (!listings.Any())
             return;
@@ -61,7 +58,7 @@ public partial class WalmartManager
 
             try
             {
-                var (item, price, include) = await PrepareFeedItemAsync(account, listing, productById.GetValueOrDefault(listing.ProductId), combinationById.GetValueOrDefault(listing.CombinationId), priceCurrency);
+                var (item, price, include) = await CalculateListingDataAsync(account, listing, productById.GetValueOrDefault(listing.ProductId), combinationById.GetValueOrDefault(listing.CombinationId), priceCurrency);
                 if (include == true)
                     prepared.Add((listing, item, price));
                 else if (include == false)
@@ -72,7 +69,7 @@ public partial class WalmartManager
             catch (Exception exception)
             {
                 result.Failed++;
-                await FailListingAsync(account, listing, exception.Message, error: exception.ToString(), isInfrastructure: true);
+                await FailListingAsync(account, listing, exception.Message, null, exception.ToString());
             }
         }
 
@@ -85,7 +82,7 @@ public partial class WalmartManager
             {
                 var message = response.IsSuccess ? "Walmart did not return a feed id." : response.Error;
                 foreach (var item in batch)
-                    await FailListingAsync(account, item.Listing, "Walmart feed submission failed: " + message);
+                    await FailListingAsync(account, item.Listing, "Walmart feed submission failed: " + message, null, null);
 
                 result.Failed += batch.Length;
                 await _logService.LogAsync(account, WalmartLogType.ItemFeed, WalmartLogLevel.Warning, $"Feed submission failed for {batch.Length} item(s): {message}",

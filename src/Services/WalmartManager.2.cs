@@ -29,7 +29,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
                 var conflict = await _listingService.GetListingBySkuAsync(account.Id, sku);
                 if (conflict != null)
                 {
-                    return (null, $"SKU '{sku}' is already used by {DescribeListingOwner(conflict)}");
+                    return (null, $"SKU '{sku}' is already used by {BuildListingKey(conflict)}");
                 }
 
                 listing = new WalmartListing
@@ -59,7 +59,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
                     var conflict = await _listingService.GetListingBySkuAsync(account.Id, sku);
                     if (conflict != null && conflict.Id != listing.Id)
                     {
-                        return (null, $"SKU '{sku}' is already used by {DescribeListingOwner(conflict)}");
+                        return (null, $"SKU '{sku}' is already used by {BuildListingKey(conflict)}");
                     }
 
                     listing.Sku = sku;

@@ -8,7 +8,7 @@ public partial class WalmartManager
     public virtual async Task<WalmartRunResult> UploadListingsAsync(int? accountId = null, bool waitForRun = false)
     {
         var result = new WalmartRunResult();
-        if (!await a.WaitAsync(waitForRun ? WalmartDefaults.ManualRunWait : TimeSpan.Zero))
+        if (!await _listingLock.WaitAsync(waitForRun ? WalmartDefaults.ManualRunWait : TimeSpan.Zero))
         {
             result.IsBusy = true;
             return result;
@@ -34,11 +34,11 @@ public partial class WalmartManager
                         await EnqueueAutomaticAsync(account);
 
                     var listings = await _listingService.GetListingsToUploadAsync(account.Id, DateTime.UtcNow, Math.Max(1, settings.ListingsPerRun));
-                    await UploadListingRowsAsync(account, listings, result);
+                    await ProcessBatchAsync(account, listings, result);
 
                     var statuses = await _listingService.GetListingsToRefreshAsync(account.Id, DateTime.UtcNow - WalmartDefaults.StatusRefreshInterval, WalmartDefaults.StatusRefreshPerRun);
                     foreach (var listing in statuses)
-                        await RefreshListingAsync(account, listing);
+                        await CheckItemAsync(listing, account);
                 }
                 catch (Exception error)
                 {
@@ -50,7 +50,7 @@ public partial class WalmartManager
         }
         finally
         {
-            a.Release();
+            _listingLock.Release();
         }
 
         return result;
@@ -67,7 +67,7 @@ public partial class WalmartManager
         var products = await _productService.GetProductsByIdsAsync(productIds.Distinct().ToArray());
         foreach (var product in products)
         {
-            var (listings, productErrors) = await EnqueueProductAsync(account, product, manual: true);
+            var (listings, productErrors) = await EnqueueProductAsync(account, product, requeue: true);
             queued += listings.Any() ? 1 : 0;
             errors.AddRange(productErrors);
         }
@@ -114,7 +114,7 @@ public partial class WalmartManager
             return result;
         }
 
-        if (!await a.WaitAsync(WalmartDefaults.ManualRunWait))
+        if (!await _listingLock.WaitAsync(WalmartDefaults.ManualRunWait))
         {
             result.IsBusy = true;
             return result;
@@ -126,12 +126,12 @@ public partial class WalmartManager
             {
                 var account = accountListings.Account;
                 var pendingListings = accountListings.Listings;
-                await UploadListingRowsAsync(account, pendingListings, result);
+                await ProcessBatchAsync(account, pendingListings, result);
             }
         }
         finally
         {
-            a.Release();
+            _listingLock.Release();
         }
 
         return result;
@@ -185,7 +185,7 @@ public partial class WalmartManager
             foreach (var listing in accountListingsList.Where(listing => string.IsNullOrEmpty(listing.FeedId)))
             {
                 result.Processed++;
-                var error = await RefreshListingAsync(account, listing);
+                var error = await CheckItemAsync(listing, account);
                 if (string.IsNullOrEmpty(error))
                     result.Succeeded++;
                 else

@@ -38,7 +38,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
         /// </summary>
         protected static decimal GetUnitAmount(decimal amount, int quantity)
         {
-            return amount;
+            return amount / quantity;
         }
 
         /// <summary>

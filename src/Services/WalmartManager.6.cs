@@ -148,14 +148,14 @@ public partial class WalmartManager
 
             if (!string.IsNullOrEmpty(skipReason))
             {
-                await SaveOrderRecordAsync(account, record, walmartOrder, WalmartOrderImportStatus.Skipped, storeId: 0, WalmartTrackingStatus.NotRequired, skipReason);
+                await SaveOrderRecordAsync(account, record, walmartOrder, WalmartOrderImportStatus.Skipped, orderId: 0, WalmartTrackingStatus.NotRequired, skipReason);
                 result.Skipped++;
                 return false;
             }
 
-            record = await CreateOrderAsync(account, walmartOrder, record);
+            record = await CreateNopOrderAsync(account, record, walmartOrder);
 
-            if (record.ImportStatus == WalmartOrderImportStatus.Skipped)
+            if (record.ImportStatus != WalmartOrderImportStatus.Imported || record.OrderId <= 0)
             {
                 await _logService.LogAsync(account, WalmartLogType.OrderImport, WalmartLogLevel.Warning,
                     $"Walmart order {record.PurchaseOrderId} was not imported: {record.LastError}", purchaseOrderId: record.PurchaseOrderId);
@@ -183,7 +183,7 @@ public partial class WalmartManager
                 return true;
             }
 
-            await SaveOrderRecordAsync(account, current, walmartOrder, WalmartOrderImportStatus.Failed, storeId: 0, WalmartTrackingStatus.NotRequired, exception.Message);
+            await SaveOrderRecordAsync(account, current, walmartOrder, WalmartOrderImportStatus.Failed, orderId: 0, WalmartTrackingStatus.NotRequired, exception.Message);
 
             await _logService.LogAsync(account, WalmartLogType.OrderImport, WalmartLogLevel.Error,
                 $"Walmart order {purchaseOrderId} was not imported: {exception.Message}", exception.ToString(), purchaseOrderId: purchaseOrderId);

@@ -8,7 +8,6 @@ using MelveVo.Plugin.Marketplace.Walmart.Domain;
 using Nop.Core;
 using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Customers;
-using Nop.Core.Domain.Messages;
 using Nop.Core.Domain.Orders;
 using Nop.Core.Events;
 using Nop.Data;
@@ -16,7 +15,6 @@ using Nop.Services.Catalog;
 using Nop.Services.Customers;
 using Nop.Services.Events;
 using Nop.Services.Logging;
-using Nop.Services.Messages;
 using Nop.Services.Orders;
 using Nop.Services.Shipping;
 using Nop.Services.Stores;
@@ -140,7 +138,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
         public virtual async Task<WalmartRunResult> ImportOrdersAsync(int? accountId = null, bool waitForRun = false)
         {
             var result = new WalmartRunResult();
-            if (!await RunLock.WaitAsync(waitForRun ? WalmartDefaults.ManualRunWait : TimeSpan.Zero))
+            if (!await _importLock.WaitAsync(waitForRun ? WalmartDefaults.ManualRunWait : TimeSpan.Zero))
             {
                 result.IsBusy = true;
                 return result;
@@ -172,7 +170,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
             }
             finally
             {
-                RunLock.Release();
+                _importLock.Release();
             }
 
             return result;

@@ -38,8 +38,8 @@ public partial class WalmartManager
             var order = await _orderService.GetOrderByIdAsync(record.OrderId);
             if (order is not null)
             {
-                await ScrubAddressAsync(order.BillingAddressId);
-                await ScrubAddressAsync(order.ShippingAddressId);
+                await ApplyWalmartPiiRetentionAsync(order.BillingAddressId);
+                await ApplyWalmartPiiRetentionAsync(order.ShippingAddressId);
             }
 
             record.PiiDeletedOnUtc = DateTime.UtcNow;
@@ -74,7 +74,7 @@ public partial class WalmartManager
     {
         var result = new WalmartRunResult();
 
-        var acquired = await c.WaitAsync(waitForRun ? WalmartDefaults.ManualRunWait : TimeSpan.Zero);
+        var acquired = await _feedPollLock.WaitAsync(waitForRun ? WalmartDefaults.ManualRunWait : TimeSpan.Zero);
         if (!acquired)
         {
             result.IsBusy = true;
@@ -99,7 +99,7 @@ public partial class WalmartManager
             {
                 try
                 {
-                    await SyncAccountPriceQuantityAsync(account, null,
+                    await RunPriceQuantityAsync(account, null,
                         Math.Max(1, settings.PriceQuantityPerRun), false, result);
                 }
                 catch (Exception exc)
@@ -112,7 +112,7 @@ public partial class WalmartManager
         }
         finally
         {
-            c.Release();
+            _feedPollLock.Release();
         }
 
         return result;
@@ -143,7 +143,7 @@ public partial class WalmartManager
 
         result.Skipped = listingIds.Count - listings.Count;
 
-        var acquired = await c.WaitAsync(WalmartDefaults.ManualRunWait);
+        var acquired = await _feedPollLock.WaitAsync(WalmartDefaults.ManualRunWait);
         if (!acquired)
         {
             result.IsBusy = true;
@@ -154,14 +154,14 @@ public partial class WalmartManager
         {
             foreach (var (account, accountListings) in await GroupByAccountAsync(listings))
                 if (account.UploadPrices || account.UploadQuantities)
-                    await SyncAccountPriceQuantityAsync(account, accountListings,
+                    await RunPriceQuantityAsync(account, accountListings,
                         accountListings.Count, true, result);
                 else
                     result.Errors.Add($"{account.Name}: enable Upload prices and/or Upload quantities first.");
         }
         finally
         {
-            c.Release();
+            _feedPollLock.Release();
         }
 
         return result;

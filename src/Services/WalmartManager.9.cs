@@ -1,7 +1,6 @@
 using System.Globalization;
 using MelveVo.Plugin.Marketplace.Walmart.Api;
 using MelveVo.Plugin.Marketplace.Walmart.Domain;
-using MelveVo.Plugin.Marketplace.Walmart.Services.Models;
 using Nop.Core;
 using Nop.Core.Domain.Orders;
 using Nop.Core.Domain.Shipping;
@@ -10,7 +9,6 @@ using Nop.Services.Configuration;
 using Nop.Services.Events;
 using Nop.Services.Helpers;
 using Nop.Services.Localization;
-using Nop.Services.Messages;
 using Nop.Services.Orders;
 using Nop.Services.Shipping;
 

@@ -23,7 +23,7 @@ public partial class WalmartManager
         if (!string.IsNullOrEmpty(licenseError))
             return (0, 0, 0, licenseError);
 
-        var acquired = await _scheduledTaskLock.WaitAsync(WalmartDefaults.ManualRunWait);
+        var acquired = await _listingLock.WaitAsync(WalmartDefaults.ManualRunWait);
         if (!acquired)
             return (0, 0, 0, "Another Walmart task is already running.");
 
@@ -88,7 +88,7 @@ public partial class WalmartManager
                             continue;
                         }
 
-                        var (product, combination) = await FindProductOfItemAsync(account, sku, gtin);
+                        var (product, combination) = await ResolveItemAsync(account, sku, gtin);
                         if (product == null)
                         {
                             failed++;
@@ -157,7 +157,7 @@ public partial class WalmartManager
         }
         finally
         {
-            _scheduledTaskLock.Release();
+            _listingLock.Release();
         }
 
         await _logService.LogAsync(account, WalmartLogType.Item, failed > 0 ? WalmartLogLevel.Warning : WalmartLogLevel.Information,

@@ -286,7 +286,7 @@ public partial class WalmartManager
     /// </summary>
     /// <param name="listings">Listings</param>
     /// <returns>A task that contains the listings grouped by their account</returns>
-    protected virtual async Task<IList<(WalmartAccount account, IList<WalmartListing> listings)>> GroupByAccountAsync(IList<WalmartListing> listings)
+    protected virtual async Task<IList<(WalmartAccount Account, IList<WalmartListing> Listings)>> GroupByAccountAsync(IList<WalmartListing> listings)
     {
         var groups = new List<(WalmartAccount account, IList<WalmartListing> listings)>();
         var accounts = (await GetActiveAccountsAsync()).ToDictionary(account => account.Id);
@@ -322,24 +322,6 @@ public partial class WalmartManager
             var product = await FindProductByKeyAsync(account, candidate);
             if (product.product != null)
                 return product;
-        }
-
-        return (null, null);
-    }
-
-    /// <summary>
-    /// Find the product or product / attribute combination behind a product key
-    /// </summary>
-    /// <param name="account">Walmart account</param>
-    /// <param name="key">Product key</param>
-    /// <returns>A task that contains the product / attribute combination</returns>
-    protected virtual async Task<(Product product, ProductAttributeCombination combination)> FindProductByKeyAsync(WalmartAccount account, string key)
-    {
-        var combination = await _productAttributeCombinationService.GetProductAttributeCombinationBySkuAsync(key);
-        if (combination != null)
-        {
-            var product = await _productService.GetProductByIdAsync(combination.ProductId);
-            return product != null ? (product, combination) : (null, null);
         }
 
         return (null, null);

@@ -9,7 +9,6 @@ using MelveVo.Plugin.Marketplace.Walmart.Domain;
 using MelveVo.Plugin.Marketplace.Walmart.Logger;
 using Newtonsoft.Json;
 using Nop.Core;
-using Nop.Core.Caching;
 using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Common;
 using Nop.Core.Domain.Directory;
@@ -27,7 +26,6 @@ using Nop.Services.Directory;
 using Nop.Services.Helpers;
 using Nop.Services.Localization;
 using Nop.Services.Logging;
-using Nop.Services.Messages;
 using Nop.Services.Orders;
 using Nop.Services.Security;
 using Nop.Services.Shipping;
@@ -59,6 +57,7 @@ public partial class WalmartManager
     protected readonly IEventPublisher _eventPublisher;
     protected readonly IGenericAttributeService _genericAttributeService;
     protected readonly ILanguageService _languageService;
+    protected readonly ILocalizationService _localizationService;
     protected readonly Nop.Services.Logging.ILogger _logger;
     protected readonly IOrderProcessingService _orderProcessingService;
     protected readonly IOrderService _orderService;
@@ -98,6 +97,7 @@ public partial class WalmartManager
         IEventPublisher eventPublisher,
         IGenericAttributeService genericAttributeService,
         ILanguageService languageService,
+        ILocalizationService localizationService,
         Nop.Services.Logging.ILogger logger,
         IOrderProcessingService orderProcessingService,
         IOrderService orderService,
@@ -133,6 +133,7 @@ public partial class WalmartManager
         _eventPublisher = eventPublisher;
         _genericAttributeService = genericAttributeService;
         _languageService = languageService;
+        _localizationService = localizationService;
         _logger = logger;
         _orderProcessingService = orderProcessingService;
         _orderService = orderService;
@@ -211,7 +212,7 @@ public partial class WalmartManager
     protected async Task<IList<WalmartAccount>> GetActiveAccountsAsync(int? accountId = null,
         Func<WalmartAccount, bool> predicate = null)
     {
-        return (await _accountService.GetAllAccountsAsync(true))
+        return (await _accountService.GetAllAccountsAsync(false))
             .Where(account => !accountId.HasValue || accountId.Value <= 0 || account.Id == accountId.Value)
             .Where(account => predicate == null || predicate(account))
             .ToList();

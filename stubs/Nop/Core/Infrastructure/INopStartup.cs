@@ -1,0 +1,31 @@
+// Stand-in for nopCommerce: Nop.Core.Infrastructure.INopStartup.
+
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Nop.Core.Infrastructure;
+
+/// <summary>
+/// Represents object for the configuring services and middleware on application startup
+/// </summary>
+public partial interface INopStartup
+{
+    /// <summary>
+    /// Add and configure any of the middleware
+    /// </summary>
+    /// <param name="services">Collection of service descriptors</param>
+    /// <param name="configuration">Configuration of the application</param>
+    void ConfigureServices(IServiceCollection services, IConfiguration configuration);
+
+    /// <summary>
+    /// Configure the using of added middleware
+    /// </summary>
+    /// <param name="application">Builder for configuring an application's request pipeline</param>
+    void Configure(IApplicationBuilder application);
+
+    /// <summary>
+    /// Gets order of this startup configuration implementation
+    /// </summary>
+    int Order { get; }
+}
