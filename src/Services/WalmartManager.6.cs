@@ -155,7 +155,7 @@ public partial class WalmartManager
 
             record = await CreateNopOrderAsync(account, record, walmartOrder);
 
-            if (record.ImportStatus != WalmartOrderImportStatus.Imported || record.OrderId <= 0)
+            if (record.ImportStatus != WalmartOrderImportStatus.Imported)
             {
                 await _logService.LogAsync(account, WalmartLogType.OrderImport, WalmartLogLevel.Warning,
                     $"Walmart order {record.PurchaseOrderId} was not imported: {record.LastError}", purchaseOrderId: record.PurchaseOrderId);

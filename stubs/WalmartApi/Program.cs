@@ -114,7 +114,7 @@ public class Program
 
     /// <summary>
     /// Records the call, answers a pending fault, and for calls other than the token request requires
-    /// a valid access token with the scope of the path
+    /// a valid access token
     /// </summary>
     private static async Task CheckCallAsync(HttpContext context, RequestDelegate next, StandInStore store)
     {
@@ -157,24 +157,13 @@ public class Program
                     context.Response.Headers.RetryAfter = fault.RetryAfter.Value.ToString(CultureInfo.InvariantCulture);
                 refusal = Error(fault.Status, "SYSTEM_ERROR.GMP_GATEWAY_API", null, $"Failure {fault.Status} set in the stand-in data");
             }
-            else if (string.IsNullOrEmpty(request.Headers["WM_SVC.NAME"]) || string.IsNullOrEmpty(correlationId))
-                refusal = Error(StatusCodes.Status400BadRequest, "INVALID_REQUEST_HEADER.GMP_GATEWAY_API", "WM_SVC.NAME", "The WM_SVC.NAME and WM_QOS.CORRELATION_ID headers are required");
             else if (!request.Path.Equals("/v3/token"))
             {
                 var token = store.Data.Tokens.FirstOrDefault(token => token.Token == request.Headers["WM_SEC.ACCESS_TOKEN"]);
                 var seller = token == null || token.ExpiresOnUtc <= DateTime.UtcNow ? null : store.Data.Sellers.FirstOrDefault(seller => seller.ClientId == token.ClientId);
-                if (seller == null || seller.Sandbox != IsSandboxCall(request))
+                if (seller == null)
                     refusal = Error(StatusCodes.Status401Unauthorized, "UNAUTHORIZED.GMP_GATEWAY_API", "WM_SEC.ACCESS_TOKEN", "The access token is missing, unknown or expired");
-                else
-                {
-                    var scope = GetScope(request.Path.Value);
-                    seller.Scopes.TryGetValue(scope ?? string.Empty, out var access);
-                    var allowed = scope == null || string.Equals(access, "full", StringComparison.OrdinalIgnoreCase) ||
-                        HttpMethods.IsGet(request.Method) && string.Equals(access, "view_only", StringComparison.OrdinalIgnoreCase);
-                    if (!allowed)
-                        refusal = Error(StatusCodes.Status403Forbidden, "FORBIDDEN.GMP_GATEWAY_API", scope, $"The token has no {(HttpMethods.IsGet(request.Method) ? "read" : "write")} access to {scope}");
-                    context.Items["seller"] = seller;
-                }
+                context.Items["seller"] = seller;
             }
         }
 
@@ -185,27 +174,6 @@ public class Program
         }
 
         await next(context);
-    }
-
-    private static bool IsSandboxCall(HttpRequest request)
-    {
-        return string.Equals(request.Headers["WM_SANDBOX_ENABLED"], "true", StringComparison.OrdinalIgnoreCase);
-    }
-
-    private static string GetScope(string path)
-    {
-        if (path.StartsWith("/v3/token", StringComparison.OrdinalIgnoreCase))
-            return null;
-        if (path.StartsWith("/v3/items", StringComparison.OrdinalIgnoreCase))
-            return "marketplace.items";
-        if (path.StartsWith("/v3/feeds", StringComparison.OrdinalIgnoreCase))
-            return "marketplace.feeds";
-        if (path.StartsWith("/v3/price", StringComparison.OrdinalIgnoreCase))
-            return "marketplace.prices";
-        if (path.StartsWith("/v3/inventory", StringComparison.OrdinalIgnoreCase))
-            return "marketplace.inventory";
-
-        return "marketplace.orders";
     }
 
     #endregion
@@ -244,7 +212,7 @@ public class Program
 
     private static void MapTokens(WebApplication app, StandInStore store)
     {
-        app.MapPost("/v3/token", async (HttpContext context) =>
+        app.MapPost("/v3/token", (HttpContext context) =>
         {
             string clientId = null, clientSecret = null;
             if (AuthenticationHeaderValue.TryParse(context.Request.Headers.Authorization, out var authorization) &&
@@ -262,14 +230,10 @@ public class Program
                 }
             }
 
-            var form = context.Request.HasFormContentType ? await context.Request.ReadFormAsync() : null;
-            if (form == null || form["grant_type"] != "client_credentials")
-                return Error(StatusCodes.Status400BadRequest, "INVALID_REQUEST.GMP_GATEWAY_API", "grant_type", "grant_type must be client_credentials");
-
             lock (store.Sync)
             {
                 var seller = store.Data.Sellers.FirstOrDefault(seller => seller.ClientId == clientId);
-                if (seller == null || seller.ClientSecret != clientSecret || seller.Sandbox != IsSandboxCall(context.Request))
+                if (seller == null || seller.ClientSecret != clientSecret)
                     return Error(StatusCodes.Status401Unauthorized, "UNAUTHORIZED.GMP_GATEWAY_API", "clientId", "Invalid client id or client secret");
 
                 var now = DateTime.UtcNow;
@@ -484,19 +448,11 @@ public class Program
 
     private static void MapFeeds(WebApplication app, StandInStore store)
     {
-        //the feed file comes as the multipart part "file" or as the raw body
-        app.MapPost("/v3/feeds", async (HttpContext context, string feedType) =>
+        //the feed file comes as the multipart part "file"
+        app.MapPost("/v3/feeds", async (HttpContext context) =>
         {
-            if (!string.Equals(feedType, "MP_ITEM", StringComparison.OrdinalIgnoreCase))
-                return Error(StatusCodes.Status400BadRequest, "INVALID_REQUEST_PARAM.GMP_FEED_API", "feedType", $"Feed type {feedType} is not supported");
-
-            var content = Body(context);
-            if (context.Request.HasFormContentType)
-            {
-                var form = await context.Request.ReadFormAsync();
-                var file = form.Files.GetFile("file");
-                content = file != null ? await new StreamReader(file.OpenReadStream()).ReadToEndAsync() : form["file"].ToString();
-            }
+            var file = context.Request.HasFormContentType ? (await context.Request.ReadFormAsync()).Files.GetFile("file") : null;
+            var content = file == null ? null : await new StreamReader(file.OpenReadStream()).ReadToEndAsync();
 
             lock (store.Sync)
             {
@@ -549,11 +505,14 @@ public class Program
     #region Price and inventory
 
     /// <summary>
-    /// Counts a call against a quota and writes the quota headers
+    /// Counts a call against the quota given in the data, if any, and writes the quota headers
     /// </summary>
     /// <returns>False when the quota is spent</returns>
     private static bool UseQuota(HttpContext context, Quota quota)
     {
+        if (quota == null)
+            return true;
+
         var now = DateTime.UtcNow;
         if (quota.ResetAtUtc == null || quota.ResetAtUtc <= now)
         {
@@ -578,7 +537,7 @@ public class Program
             lock (store.Sync)
             {
                 var seller = CurrentSeller(context);
-                if (!UseQuota(context, seller.PriceQuota ??= new Quota()))
+                if (!UseQuota(context, seller.PriceQuota))
                     return Error(StatusCodes.Status429TooManyRequests, "REQUEST_THRESHOLD_VIOLATED.GMP_PRICE_API", null, "The price update quota is spent until the reset time");
 
                 JObject body;
@@ -621,7 +580,7 @@ public class Program
             lock (store.Sync)
             {
                 var seller = CurrentSeller(context);
-                if (!UseQuota(context, seller.InventoryQuota ??= new Quota()))
+                if (!UseQuota(context, seller.InventoryQuota))
                     return Error(StatusCodes.Status429TooManyRequests, "REQUEST_THRESHOLD_VIOLATED.GMP_INVENTORY_API", null, "The inventory update quota is spent until the reset time");
 
                 JObject body;
@@ -779,21 +738,19 @@ public class Program
         var query = context.Request.Query;
         var limit = int.TryParse(query["limit"], out var size) && size > 0 ? size : 100;
         var offset = int.TryParse(query["soIndex"], out var index) && index > 0 ? index : 0;
-        string shipNodeType = query["shipNodeType"];
 
         lock (store.Sync)
         {
             var orders = CurrentSeller(context).Orders
-                .Where(order => filter(order) && (string.IsNullOrEmpty(shipNodeType) || string.Equals((string)order["shipNode"]?["type"], shipNodeType, StringComparison.OrdinalIgnoreCase)))
+                .Where(filter)
                 .OrderBy(OrderDate).ThenBy(order => (string)order["purchaseOrderId"], StringComparer.Ordinal)
                 .ToList();
 
             string nextCursor = null;
             if (offset + limit < orders.Count)
             {
-                var next = new QueryBuilder(query.Where(pair => pair.Key != "soIndex" && pair.Key != "hasMoreElements")
+                var next = new QueryBuilder(query.Where(pair => pair.Key != "soIndex")
                     .SelectMany(pair => pair.Value.Select(value => new KeyValuePair<string, string>(pair.Key, value))));
-                next.Add("hasMoreElements", "true");
                 next.Add("soIndex", (offset + limit).ToString(CultureInfo.InvariantCulture));
                 nextCursor = next.ToQueryString().Value;
             }
@@ -809,19 +766,15 @@ public class Program
         }
     }
 
-    private static bool InRange(DateTime? value, string from, string to)
-    {
-        return (ParseDate(from) is not { } start || value >= start) && (ParseDate(to) is not { } end || value <= end);
-    }
+    private static bool Since(DateTime? value, string from) => ParseDate(from) is not { } start || value >= start;
 
     private static void MapOrders(WebApplication app, StandInStore store)
     {
-        app.MapGet("/v3/orders/released", (HttpContext context, string createdStartDate, string createdEndDate) =>
-            OrderPage(context, store, order => InRange(OrderDate(order), createdStartDate, createdEndDate)));
+        app.MapGet("/v3/orders/released", (HttpContext context, string createdStartDate) =>
+            OrderPage(context, store, order => Since(OrderDate(order), createdStartDate)));
 
-        app.MapGet("/v3/orders", (HttpContext context, string createdStartDate, string createdEndDate, string lastModifiedStartDate, string lastModifiedEndDate) =>
-            OrderPage(context, store, order => InRange(OrderDate(order), createdStartDate, createdEndDate) &&
-                InRange(ModifiedDate(order), lastModifiedStartDate, lastModifiedEndDate)));
+        app.MapGet("/v3/orders", (HttpContext context, string createdStartDate, string lastModifiedStartDate) =>
+            OrderPage(context, store, order => Since(OrderDate(order), createdStartDate) && Since(ModifiedDate(order), lastModifiedStartDate)));
 
         app.MapPost("/v3/orders/{purchaseOrderId}/{action}", (HttpContext context, string purchaseOrderId, string action) =>
         {

@@ -44,19 +44,16 @@ public class Seller
     /// <summary>Gets or sets the OAuth client secret</summary>
     public string ClientSecret { get; set; }
 
-    /// <summary>Gets or sets whether the credentials are sandbox ones (calls must carry the sandbox header)</summary>
-    public bool Sandbox { get; set; }
-
     /// <summary>Gets or sets the lifetime of issued tokens in seconds</summary>
-    public int TokenExpiresIn { get; set; } = 900;
+    public int TokenExpiresIn { get; set; }
 
     /// <summary>Gets or sets the scopes granted, e.g. "marketplace.items": "full"</summary>
     public Dictionary<string, string> Scopes { get; set; } = new();
 
-    /// <summary>Gets or sets the price update quota</summary>
+    /// <summary>Gets or sets the price update quota (none: no limit)</summary>
     public Quota PriceQuota { get; set; }
 
-    /// <summary>Gets or sets the inventory update quota</summary>
+    /// <summary>Gets or sets the inventory update quota (none: no limit)</summary>
     public Quota InventoryQuota { get; set; }
 
     /// <summary>Gets or sets the seller's items</summary>
@@ -75,10 +72,10 @@ public class Seller
 public class Quota
 {
     /// <summary>Gets or sets the calls allowed per window</summary>
-    public int Limit { get; set; } = 1000;
+    public int Limit { get; set; }
 
     /// <summary>Gets or sets the window length in seconds</summary>
-    public int WindowSeconds { get; set; } = 3600;
+    public int WindowSeconds { get; set; }
 
     /// <summary>Gets or sets the calls made in the current window</summary>
     public int Used { get; set; }
@@ -255,7 +252,7 @@ public class Fault
     public string Path { get; set; }
 
     /// <summary>Gets or sets the HTTP status answered</summary>
-    public int Status { get; set; } = 503;
+    public int Status { get; set; }
 
     /// <summary>Gets or sets how many calls still get the failure</summary>
     public int Times { get; set; } = 1;

@@ -44,26 +44,26 @@ public static class AsyncQueryableExtensions
     }
 
     /// <summary>
-    /// Determines whether the query contains any elements (that satisfy the condition)
+    /// Determines whether any element of the query satisfies the condition
     /// </summary>
     /// <typeparam name="TSource">Element type</typeparam>
     /// <param name="source">Source query</param>
     /// <param name="predicate">A function to test each element for a condition</param>
     /// <returns>True when any element matches</returns>
-    public static Task<bool> AnyAsync<TSource>(this IQueryable<TSource> source, Expression<Func<TSource, bool>> predicate = null)
+    public static Task<bool> AnyAsync<TSource>(this IQueryable<TSource> source, Expression<Func<TSource, bool>> predicate)
     {
-        return Task.FromResult(predicate == null ? source.Any() : source.Any(predicate));
+        return Task.FromResult(source.Any(predicate));
     }
 
     /// <summary>
-    /// Returns the number of elements in the query (that satisfy the condition)
+    /// Returns the number of elements in the query that satisfy the condition
     /// </summary>
     /// <typeparam name="TSource">Element type</typeparam>
     /// <param name="source">Source query</param>
     /// <param name="predicate">A function to test each element for a condition</param>
-    /// <returns>The number of elements</returns>
-    public static Task<int> CountAsync<TSource>(this IQueryable<TSource> source, Expression<Func<TSource, bool>> predicate = null)
+    /// <returns>The number of matching elements</returns>
+    public static Task<int> CountAsync<TSource>(this IQueryable<TSource> source, Expression<Func<TSource, bool>> predicate)
     {
-        return Task.FromResult(predicate == null ? source.Count() : source.Count(predicate));
+        return Task.FromResult(source.Count(predicate));
     }
 }
