@@ -53,9 +53,7 @@ public class OrderJobTests
     {
         var data = JObject.Parse(DataJson);
         data["sellers"][0]["orders"] = new JArray(orders.Length > 0 ? orders : [NewOrder(Po)]);
-        var f = await PluginFixture.CreateAsync(data.ToString());
-        await f.Repo<CustomerRole>().InsertAsync(new CustomerRole { Name = "Registered", SystemName = NopCustomerDefaults.RegisteredRoleName, Active = true, IsSystemRole = true });
-        return f;
+        return await PluginFixture.CreateAsync(data.ToString());
     }
 
     private static void OnWalmart(PluginFixture f, string po, Action<JObject> change)

@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Nop.Core.Domain.Catalog;
+using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Directory;
 using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Stores;
@@ -56,6 +57,7 @@ public sealed class PluginFixture : IAsyncDisposable
 
         await fixture.Repo<Language>().InsertAsync(new Language { Name = "English", LanguageCulture = "en-US", Published = true });
         await fixture.Repo<Store>().InsertAsync(new Store { Name = "Store", Url = "http://localhost/" });
+        await fixture.Repo<CustomerRole>().InsertAsync(new CustomerRole { Name = "Registered", SystemName = NopCustomerDefaults.RegisteredRoleName, Active = true, IsSystemRole = true });
         var usd = new Currency { Name = "US Dollar", CurrencyCode = "USD", Rate = 1 };
         await fixture.Repo<Currency>().InsertAsync(usd);
         await fixture.Get<ISettingService>().SaveSettingAsync(new CurrencySettings { PrimaryStoreCurrencyId = usd.Id });
