@@ -73,7 +73,7 @@ public class TestDataPlugin : BasePlugin, IWidgetPlugin
     /// Gets the status of the plugin licence
     /// </summary>
     /// <returns>A task that represents the asynchronous operation; the result is always Expired: no licence key exists</returns>
-    public virtual Task<LicenseStatus> GetLicenseStatusAsync()
+    public Task<LicenseStatus> GetLicenseStatusAsync()
     {
         return Task.FromResult(LicenseStatus.Expired);
     }
@@ -82,7 +82,7 @@ public class TestDataPlugin : BasePlugin, IWidgetPlugin
     /// Gets the message shown while the plugin licence is not active
     /// </summary>
     /// <returns>A task that represents the asynchronous operation; the result contains the message</returns>
-    public virtual Task<string> GetMessageAboutLicenceAsync()
+    public Task<string> GetMessageAboutLicenceAsync()
     {
         return Task.FromResult("The Walmart Marketplace plugin licence is not active. Listing, price and quantity, order and tracking synchronization with Walmart is not available.");
     }
