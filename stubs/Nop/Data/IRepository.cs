@@ -59,25 +59,11 @@ public partial interface IRepository<TEntity> where TEntity : BaseEntity
     Task UpdateAsync(TEntity entity, bool publishEvent = true);
 
     /// <summary>
-    /// Update entity entries
-    /// </summary>
-    /// <param name="entities">Entity entries</param>
-    /// <param name="publishEvent">Whether to publish event notification</param>
-    Task UpdateAsync(IList<TEntity> entities, bool publishEvent = true);
-
-    /// <summary>
     /// Delete the entity entry
     /// </summary>
     /// <param name="entity">Entity entry</param>
     /// <param name="publishEvent">Whether to publish event notification</param>
     Task DeleteAsync(TEntity entity, bool publishEvent = true);
-
-    /// <summary>
-    /// Delete entity entries
-    /// </summary>
-    /// <param name="entities">Entity entries</param>
-    /// <param name="publishEvent">Whether to publish event notification</param>
-    Task DeleteAsync(IList<TEntity> entities, bool publishEvent = true);
 
     /// <summary>
     /// Delete entity entries by the passed predicate

@@ -1,6 +1,5 @@
 // Stand-in for nopCommerce: Nop.Core.Infrastructure.INopStartup.
 
-using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -17,12 +16,6 @@ public partial interface INopStartup
     /// <param name="services">Collection of service descriptors</param>
     /// <param name="configuration">Configuration of the application</param>
     void ConfigureServices(IServiceCollection services, IConfiguration configuration);
-
-    /// <summary>
-    /// Configure the using of added middleware
-    /// </summary>
-    /// <param name="application">Builder for configuring an application's request pipeline</param>
-    void Configure(IApplicationBuilder application);
 
     /// <summary>
     /// Gets order of this startup configuration implementation

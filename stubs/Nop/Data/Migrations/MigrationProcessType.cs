@@ -15,10 +15,5 @@ public enum MigrationProcessType
     /// <summary>
     /// Installation
     /// </summary>
-    Installation,
-
-    /// <summary>
-    /// Update
-    /// </summary>
-    Update
+    Installation
 }

@@ -1,19 +1,12 @@
 // Stand-in for nopCommerce: Nop.Services.Cms.IWidgetPlugin.
 
-using Nop.Services.Plugins;
-
 namespace Nop.Services.Cms;
 
 /// <summary>
 /// Provides an interface for creating widgets
 /// </summary>
-public partial interface IWidgetPlugin : IPlugin
+public partial interface IWidgetPlugin
 {
-    /// <summary>
-    /// Gets a value indicating whether to hide this plugin on the widget list page in the admin area
-    /// </summary>
-    bool HideInWidgetList { get; }
-
     /// <summary>
     /// Gets widget zones where this widget should be rendered
     /// </summary>

@@ -5,17 +5,8 @@ namespace Nop.Services.Plugins;
 /// <summary>
 /// Base plugin
 /// </summary>
-public abstract partial class BasePlugin : IPlugin
+public abstract partial class BasePlugin
 {
-    /// <summary>
-    /// Gets a configuration page URL
-    /// </summary>
-    /// <returns>The URL; null when the plugin has no configuration page</returns>
-    public virtual string GetConfigurationPageUrl()
-    {
-        return null;
-    }
-
     /// <summary>
     /// Install plugin (a plugin overrides it with its own installation)
     /// </summary>

@@ -10,15 +10,5 @@ public enum LowStockActivity
     /// <summary>
     /// Nothing
     /// </summary>
-    Nothing = 0,
-
-    /// <summary>
-    /// Disable buy button
-    /// </summary>
-    DisableBuyButton = 1,
-
-    /// <summary>
-    /// Unpublish
-    /// </summary>
-    Unpublish = 2
+    Nothing = 0
 }

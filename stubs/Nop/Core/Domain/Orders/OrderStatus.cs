@@ -8,11 +8,6 @@ namespace Nop.Core.Domain.Orders;
 public enum OrderStatus
 {
     /// <summary>
-    /// Pending
-    /// </summary>
-    Pending = 10,
-
-    /// <summary>
     /// Processing
     /// </summary>
     Processing = 20,

@@ -7,13 +7,4 @@ namespace Nop.Core.Domain.Tax;
 /// </summary>
 public enum TaxDisplayType
 {
-    /// <summary>
-    /// Including tax
-    /// </summary>
-    IncludingTax = 0,
-
-    /// <summary>
-    /// Excluding tax
-    /// </summary>
-    ExcludingTax = 10
 }
