@@ -20,7 +20,8 @@ public static class ApiConverter
         if (value.Type == JTokenType.Integer || value.Type == JTokenType.Float)
             return FromEpochMilliseconds(value.Value<decimal>());
 
-        return ParseDate(value.ToString());
+        // A date token is read back from its ISO text, which keeps its offset.
+        return ParseDate(value.Type == JTokenType.Date ? value.ToString(Newtonsoft.Json.Formatting.None).Trim('"') : value.ToString());
     }
 
     public static DateTime? ParseDate(string value)

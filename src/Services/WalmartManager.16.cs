@@ -107,6 +107,7 @@ public partial class WalmartManager
 
                     var listingFailed = false;
                     var listingMissing = false;
+                    var listingPending = false;
 
                     if (priceChanged)
                     {
@@ -142,6 +143,7 @@ public partial class WalmartManager
                         {
                             pricingRateLimited = true;
                             pendingCount++;
+                            listingPending = true;
                         }
                         else if (response.StatusCode == 404)
                         {
@@ -191,6 +193,7 @@ public partial class WalmartManager
                         else if (response2.StatusCode == 429)
                         {
                             inventoryRateLimited = true;
+                            listingPending = true;
                         }
                         else if (response2.StatusCode == 404)
                         {
@@ -222,6 +225,8 @@ public partial class WalmartManager
                     await _listingService.UpdateListingAsync(listing);
                     if (listingFailed)
                         result.Failed++;
+                    else if (listingPending)
+                        result.Skipped++;
                     else
                         result.Succeeded++;
                 }

@@ -397,14 +397,16 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
             }
 
             var response = await _walmartHttpClient.CancelOrderLinesAsync(account, record.PurchaseOrderId, request);
+            if (!response.IsSuccess)
+                return response;
+
             foreach (var item in lines)
             {
                 item.Item.CancellationSent = true;
                 await _walmartOrderService.UpdateItemAsync(item.Item);
             }
 
-            if (response.IsSuccess)
-                await ApplyLineStatesAsync(items, response.Data?.Order);
+            await ApplyLineStatesAsync(items, response.Data?.Order);
             return response;
         }
 

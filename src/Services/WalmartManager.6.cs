@@ -163,8 +163,10 @@ public partial class WalmartManager
                 return false;
             }
 
-            await AcknowledgeOrderAsync(account, record);
-            result.Succeeded++;
+            if (await AcknowledgeOrderAsync(account, record))
+                result.Succeeded++;
+            else
+                result.Failed++;
             return false;
         }
         catch (Exception exception)

@@ -128,7 +128,8 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
                     break;
             }
 
-            if (!hadErrors)
+            //a cursor left means modified orders remain for the next run
+            if (!hadErrors && string.IsNullOrWhiteSpace(cursor))
             {
                 account.LastOrdersSyncUtc = runStartUtc;
                 await _accountService.UpdateAccountAsync(account);

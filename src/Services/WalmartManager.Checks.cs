@@ -68,7 +68,7 @@ public partial class WalmartManager
         if (previousStatus != listing.Status || !string.Equals(previousError, listing.LastError, StringComparison.InvariantCulture))
         {
             var logLevel = listing.Status == WalmartListingStatus.Published ? WalmartLogLevel.Information : WalmartLogLevel.Warning;
-            var item = string.IsNullOrEmpty(listing.Wpid) ? string.Empty : $" (WPID {listing.Wpid}";
+            var item = string.IsNullOrEmpty(listing.Wpid) ? string.Empty : $" (WPID {listing.Wpid})";
 
             await _logService.LogAsync(account, WalmartLogType.Item, logLevel,
                 $"Item {listing.Sku}: status {listing.Status}, published {listing.PublishedStatus}, lifecycle {listing.LifecycleStatus}{item}" +

@@ -84,7 +84,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
         {
             var sb = new System.Text.StringBuilder();
 
-            sb.AppendLine($"{Method} {Url}{(string.IsNullOrEmpty(CorrelationId) ? string.Empty : "  [" + CorrelationId)}");
+            sb.AppendLine($"{Method} {Url}{(string.IsNullOrEmpty(CorrelationId) ? string.Empty : "  [" + CorrelationId + "]")}");
 
             if (!string.IsNullOrEmpty(RequestBody))
                 sb.AppendLine(FormatJson(RequestBody));

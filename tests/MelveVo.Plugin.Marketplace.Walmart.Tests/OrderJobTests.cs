@@ -235,6 +235,22 @@ public class OrderJobTests
         Assert.Empty(Calls(f, "/cancel"));
     }
 
+    /// <summary>J9: modified orders left beyond the run's last page keep the sync time, so the next run lists them again</summary>
+    [Fact]
+    public async Task ModifiedOrdersLeftForNextRunKeepSyncTime()
+    {
+        var modified = NewOrder(Po, order => { order["orderDate"] = Ms(DateTime.UtcNow.AddDays(-10)); Line(order, 0)["statusDate"] = Ms(DateTime.UtcNow); });
+        await using var f = await CreateAsync(modified);
+        f.Account.ImportOrdersFromUtc = DateTime.UtcNow.AddDays(-1);
+        lock (f.WalmartStore.Sync)
+            f.WalmartStore.Data.Sellers[0].Orders.AddRange(Enumerable.Range(0, WalmartDefaults.MaxOrderPagesPerRun * WalmartDefaults.OrdersPageSize)
+                .Select(index => { var order = (JObject)modified.DeepClone(); order["purchaseOrderId"] = $"PO-{index}"; return order; }));
+
+        await ImportAsync(f);
+
+        Assert.Null(f.Account.LastOrdersSyncUtc);
+    }
+
     /// <summary>J10: a sent shipment queues the order; each shipment goes to Walmart with its tracking number and the mapped, else default, carrier until every line is sent</summary>
     [Fact]
     public async Task ShipmentSentIsQueuedAndItsTrackingSent()
@@ -301,7 +317,7 @@ public class OrderJobTests
         Assert.Empty(Calls(f, "/cancel"));
     }
 
-    /// <summary>J11 behind the licence check: open lines are cancelled on Walmart with the account's reason, lines the buyer asked to cancel with the customer's reason</summary>
+    /// <summary>J11 behind the licence check: open lines are cancelled on Walmart with the account's reason, lines the buyer asked to cancel with the customer's reason, a failed cancellation again on the next run</summary>
     [Fact]
     public async Task CancelsOpenLinesOnWalmartWithReasons()
     {
@@ -315,7 +331,11 @@ public class OrderJobTests
         }));
         var record = await ImportAsync(f);
         OnWalmart(f, Po, order => { Line(order, 1)["intentToCancel"] = "Y"; Line(order, 1)["statusDate"] = Ms(DateTime.UtcNow); });
+        lock (f.WalmartStore.Sync)
+            f.WalmartStore.Data.Faults.Add(new WalmartApi.Fault { Method = "POST", Path = $"/v3/orders/{Po}/cancel", Status = 400 });
 
+        await ImportAsync(f);
+        Assert.Contains(Notes(f, record.OrderId), note => note.Contains("Cancellation of line 2") && note.Contains("failed on Walmart"));
         await ImportAsync(f);
         var items = await f.Get<WalmartOrderService>().GetItemsAsync(record.Id);
         var response = await f.CallAsync<WalmartResponse<OrderResponse>>("CancelLinesOnWalmartAsync", f.Account, record, items,
