@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 
 using MelveVo.Plugin.Marketplace.Walmart.Api;
@@ -29,7 +30,7 @@ public partial class WalmartManager
             : null;
 
         // On 404 the feed may still be processing, consider it out of sync if enough time has passed
-        if (response.StatusCode == 404 || (response.IsSuccess && foundItem is null))
+        if (response.StatusCode == (int)HttpStatusCode.NotFound || (response.IsSuccess && foundItem is null))
         {
             listing.LastStatusCheckUtc = checkedOn;
 
@@ -68,10 +69,10 @@ public partial class WalmartManager
         if (previousStatus != listing.Status || !string.Equals(previousError, listing.LastError, StringComparison.InvariantCulture))
         {
             var logLevel = listing.Status == WalmartListingStatus.Published ? WalmartLogLevel.Information : WalmartLogLevel.Warning;
-            var item = string.IsNullOrEmpty(listing.Wpid) ? string.Empty : $" (WPID {listing.Wpid})";
+            var wpidSuffix = string.IsNullOrEmpty(listing.Wpid) ? string.Empty : $" (WPID {listing.Wpid})";
 
             await _logService.LogAsync(account, WalmartLogType.Item, logLevel,
-                $"Item {listing.Sku}: status {listing.Status}, published {listing.PublishedStatus}, lifecycle {listing.LifecycleStatus}{item}" +
+                $"Item {listing.Sku}: status {listing.Status}, published {listing.PublishedStatus}, lifecycle {listing.LifecycleStatus}{wpidSuffix}" +
                 (string.IsNullOrEmpty(listing.LastError) ? string.Empty : $". {listing.LastError}"),
                 response.FormatDetails(), 0, listing.ProductId, listing.Sku);
         }

@@ -21,16 +21,16 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
             string sku,
             string? gtin)
         {
-            string s = sku;
-            string text = account.SkuPrefix?.Trim();
-            if (!string.IsNullOrEmpty(text) && s.StartsWith(text, StringComparison.InvariantCultureIgnoreCase))
+            string key = sku;
+            string skuPrefix = account.SkuPrefix?.Trim();
+            if (!string.IsNullOrEmpty(skuPrefix) && key.StartsWith(skuPrefix, StringComparison.InvariantCultureIgnoreCase))
             {
-                s = s.Substring(text.Length);
+                key = key.Substring(skuPrefix.Length);
             }
-            (Product Product, ProductAttributeCombination Combination) tuple = await FindProductByKeyAsync(account, s);
-            if (tuple.Product != null && IsSupportedWalmartProduct(tuple.Product) && string.Equals(_listingBuilder.GetSellerSku(account, tuple.Product, tuple.Combination), sku, StringComparison.InvariantCultureIgnoreCase))
+            (Product Product, ProductAttributeCombination Combination) match = await FindProductByKeyAsync(account, key);
+            if (match.Product != null && IsSupportedWalmartProduct(match.Product) && string.Equals(_listingBuilder.GetSellerSku(account, match.Product, match.Combination), sku, StringComparison.InvariantCultureIgnoreCase))
             {
-                return tuple;
+                return match;
             }
             if (string.IsNullOrEmpty(gtin))
             {
@@ -42,26 +42,25 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
                 gtin.TrimStart('0').PadLeft(12, '0'),
                 gtin.TrimStart('0').PadLeft(13, '0')
             }.Distinct().ToArray();
-            foreach (Product item in await (from p in _productRepository.Table
+            foreach (Product product in await (from p in _productRepository.Table
                                             where !p.Deleted && candidates.Contains(p.Gtin)
                                             orderby p.Id
                                             select p).ToListAsync())
             {
-                if (IsSupportedWalmartProduct(item) && WalmartListingBuilder.NormalizeGtin(item.Gtin) == gtin)
+                if (IsSupportedWalmartProduct(product) && WalmartListingBuilder.NormalizeGtin(product.Gtin) == gtin)
                 {
-                    return (item, null);
+                    return (product, null);
                 }
             }
-            foreach (ProductAttributeCombination item2 in await (from c in _productAttributeCombinationRepository.Table
+            foreach (ProductAttributeCombination combination in await (from c in _productAttributeCombinationRepository.Table
                                                                  where candidates.Contains(c.Gtin)
                                                                  orderby c.Id
                                                                  select c).ToListAsync())
             {
-                Product product = await _productService.GetProductByIdAsync(item2.ProductId);
-                Product arg = product;
-                if (IsSupportedWalmartProduct(arg) && WalmartListingBuilder.NormalizeGtin(item2.Gtin) == gtin)
+                Product product = await _productService.GetProductByIdAsync(combination.ProductId);
+                if (IsSupportedWalmartProduct(product) && WalmartListingBuilder.NormalizeGtin(combination.Gtin) == gtin)
                 {
-                    return (product, item2);
+                    return (product, combination);
                 }
             }
             return (null, null);

@@ -13,7 +13,7 @@ public partial class WalmartManager
 {
     #region Publish
 
-    public async Task<(MpItem Item, decimal Price, bool? ShippableImmediately)> CalculateListingDataAsync(
+    public async Task<(MpItem Item, decimal Price, bool? Include)> CalculateListingDataAsync(
         WalmartAccount account, WalmartListing listing, Product product, ProductAttributeCombination combination, Currency usdCurrency)
     {
         //already terminal

@@ -36,8 +36,8 @@ public partial class WalmartManager
                     var listings = await _listingService.GetListingsToUploadAsync(account.Id, DateTime.UtcNow, Math.Max(1, settings.ListingsPerRun));
                     await ProcessBatchAsync(account, listings, result);
 
-                    var statuses = await _listingService.GetListingsToRefreshAsync(account.Id, DateTime.UtcNow - WalmartDefaults.StatusRefreshInterval, WalmartDefaults.StatusRefreshPerRun);
-                    foreach (var listing in statuses)
+                    var listingsToRefresh = await _listingService.GetListingsToRefreshAsync(account.Id, DateTime.UtcNow - WalmartDefaults.StatusRefreshInterval, WalmartDefaults.StatusRefreshPerRun);
+                    foreach (var listing in listingsToRefresh)
                         await CheckItemAsync(listing, account);
                 }
                 catch (Exception error)
@@ -122,12 +122,8 @@ public partial class WalmartManager
 
         try
         {
-            foreach (var accountListings in await GroupByAccountAsync(listings))
-            {
-                var account = accountListings.Account;
-                var pendingListings = accountListings.Listings;
-                await ProcessBatchAsync(account, pendingListings, result);
-            }
+            foreach (var (account, accountListings) in await GroupByAccountAsync(listings))
+                await ProcessBatchAsync(account, accountListings, result);
         }
         finally
         {
@@ -167,22 +163,20 @@ public partial class WalmartManager
             .ToList();
         result.Skipped = listingIds.Count - listings.Count;
 
-        foreach (var accountListings in await GroupByAccountAsync(listings))
+        foreach (var (account, accountListings) in await GroupByAccountAsync(listings))
         {
-            var account = accountListings.Account;
-            var accountListingsList = accountListings.Listings;
-            foreach (var feedId in accountListingsList.Where(listing => !string.IsNullOrEmpty(listing.FeedId)).Select(listing => listing.FeedId).Distinct())
+            foreach (var feedId in accountListings.Where(listing => !string.IsNullOrEmpty(listing.FeedId)).Select(listing => listing.FeedId).Distinct())
             {
-                var feedListings = accountListingsList.Count(listing => listing.FeedId == feedId);
-                result.Processed += feedListings;
+                var feedListingCount = accountListings.Count(listing => listing.FeedId == feedId);
+                result.Processed += feedListingCount;
                 var error = await PollFeedAsync(account, feedId);
                 if (string.IsNullOrEmpty(error))
-                    result.Succeeded += feedListings;
+                    result.Succeeded += feedListingCount;
                 else
-                    result.Failed += feedListings;
+                    result.Failed += feedListingCount;
             }
 
-            foreach (var listing in accountListingsList.Where(listing => string.IsNullOrEmpty(listing.FeedId)))
+            foreach (var listing in accountListings.Where(listing => string.IsNullOrEmpty(listing.FeedId)))
             {
                 result.Processed++;
                 var error = await CheckItemAsync(listing, account);
@@ -213,11 +207,9 @@ public partial class WalmartManager
             .ToList();
         result.Skipped = listingIds.Count - listings.Count;
 
-        foreach (var accountListings in await GroupByAccountAsync(listings))
+        foreach (var (account, accountListings) in await GroupByAccountAsync(listings))
         {
-            var account = accountListings.Account;
-            var accountListingsList = accountListings.Listings;
-            foreach (var listing in accountListingsList)
+            foreach (var listing in accountListings)
             {
                 result.Processed++;
 

@@ -23,7 +23,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services;
 
 public partial class WalmartManager
 {
-    #region Method
+    #region Methods
 
     #region Create nop order
 
@@ -244,7 +244,7 @@ public partial class WalmartManager
                 WalmartOrderId = record.Id,
                 LineNumber = CommonHelper.EnsureMaximumLength(state.LineNumber, 10),
                 OrderItemId = orderItem.Id,
-                Sku = CommonHelper.EnsureMaximumLength(line.Item?.Sku?.Trim(), 50),
+                Sku = CommonHelper.EnsureMaximumLength(line.Item?.Sku?.Trim(), WalmartDefaults.MaxSkuLength),
                 Quantity = state.Quantity,
                 QuantityShipped = state.QuantityShipped,
                 QuantityCancelled = state.QuantityCancelled,
@@ -264,7 +264,7 @@ public partial class WalmartManager
                 WalmartOrderId = record.Id,
                 LineNumber = CommonHelper.EnsureMaximumLength(state.LineNumber, 10),
                 OrderItemId = 0,
-                Sku = CommonHelper.EnsureMaximumLength(line.Item?.Sku?.Trim(), 50),
+                Sku = CommonHelper.EnsureMaximumLength(line.Item?.Sku?.Trim(), WalmartDefaults.MaxSkuLength),
                 Quantity = state.Quantity,
                 QuantityShipped = state.QuantityShipped,
                 QuantityCancelled = state.QuantityCancelled,

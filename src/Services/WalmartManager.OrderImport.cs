@@ -41,14 +41,14 @@ public partial class WalmartManager
         var orderChanged = false;
         var allCancelled = items.Any() && items.All(item => item.QuantityCancelled >= item.Quantity);
         var activeItems = items.Where(item => item.Quantity - item.QuantityCancelled > 0).ToList();
-        var anyShipped = activeItems.Any() && activeItems.All(item => item.QuantityShipped + item.QuantityCancelled >= item.Quantity) && activeItems.Sum(item => item.QuantityShipped) > 0;
-        var anyTracking = items.Any(item => item.QuantityShipped > 0);
+        var allShipped = activeItems.Any() && activeItems.All(item => item.QuantityShipped + item.QuantityCancelled >= item.Quantity) && activeItems.Sum(item => item.QuantityShipped) > 0;
+        var anyShipped = items.Any(item => item.QuantityShipped > 0);
 
         if (allCancelled)
         {
             await CancelNopOrderAsync(account, record, order);
         }
-        else if (anyShipped)
+        else if (allShipped)
         {
             if (order.OrderStatus != OrderStatus.Cancelled && order.ShippingStatus is not (ShippingStatus.Shipped or ShippingStatus.Delivered))
             {
@@ -61,7 +61,7 @@ public partial class WalmartManager
 
             record.TrackingStatus = items.Any(item => item.QuantitySent > 0) ? WalmartTrackingStatus.Pending : WalmartTrackingStatus.NotRequired;
         }
-        else if (anyTracking && order.ShippingStatus == ShippingStatus.NotYetShipped && order.OrderStatus != OrderStatus.Cancelled)
+        else if (anyShipped && order.ShippingStatus == ShippingStatus.NotYetShipped && order.OrderStatus != OrderStatus.Cancelled)
         {
             // Some quantities have shipped while others are still open: show as Partially shipped.
             order.ShippingStatus = ShippingStatus.PartiallyShipped;

@@ -242,8 +242,8 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
 
             var lines = open.Select(item =>
                 (item,
-                 qty: GetOpenQuantity(item),
-                 reason: item.IntentToCancel ? WalmartDefaults.CustomerCancellationReason : reason)).ToList();
+                 GetOpenQuantity(item),
+                 item.IntentToCancel ? WalmartDefaults.CustomerCancellationReason : reason)).ToList();
 
             var lineText = FormatLines(open.Select(item => (item, GetOpenQuantity(item))));
             var response = await CancelLinesOnWalmartAsync(account, record, items, lines);

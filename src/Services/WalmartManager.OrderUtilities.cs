@@ -241,7 +241,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
                 address2 = string.Empty;
             }
 
-            var address = new Address
+            return new Address
             {
                 FirstName = CommonHelper.EnsureMaximumLength(firstName, 400),
                 LastName = CommonHelper.EnsureMaximumLength(lastName, 400),
@@ -255,8 +255,6 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
                 PhoneNumber = phone?.Trim(),
                 CreatedOnUtc = DateTime.UtcNow
             };
-
-            return address;
         }
 
         /// <summary>

@@ -74,7 +74,7 @@ public partial class WalmartManager
     {
         var result = new WalmartRunResult();
 
-        var acquired = await _feedPollLock.WaitAsync(waitForRun ? WalmartDefaults.ManualRunWait : TimeSpan.Zero);
+        var acquired = await _priceQuantityLock.WaitAsync(waitForRun ? WalmartDefaults.ManualRunWait : TimeSpan.Zero);
         if (!acquired)
         {
             result.IsBusy = true;
@@ -112,7 +112,7 @@ public partial class WalmartManager
         }
         finally
         {
-            _feedPollLock.Release();
+            _priceQuantityLock.Release();
         }
 
         return result;
@@ -143,7 +143,7 @@ public partial class WalmartManager
 
         result.Skipped = listingIds.Count - listings.Count;
 
-        var acquired = await _feedPollLock.WaitAsync(WalmartDefaults.ManualRunWait);
+        var acquired = await _priceQuantityLock.WaitAsync(WalmartDefaults.ManualRunWait);
         if (!acquired)
         {
             result.IsBusy = true;
@@ -161,7 +161,7 @@ public partial class WalmartManager
         }
         finally
         {
-            _feedPollLock.Release();
+            _priceQuantityLock.Release();
         }
 
         return result;
@@ -169,7 +169,7 @@ public partial class WalmartManager
 
     #endregion
 
-    #region Different logics
+    #region Tracking
 
     /// <summary>
     ///     Resolves the carrier from the account's carrier mapping by the order's shipping method / provider,

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Net;
 using System.Security.Cryptography;
 using MelveVo.Plugin.Marketplace.Walmart.Api;
 using MelveVo.Plugin.Marketplace.Walmart.Domain;
@@ -48,14 +49,14 @@ public partial class WalmartManager
                     162, 27, 73, 142
                 }, new byte[8] { 92, 86, 151, 169, 39, 124, 203, 253 }, 1, 113);
         }
-        int page = 0;
+        int lastListingId = 0;
         while (updatedCount < maxUpdates && !(pricingRateLimited && inventoryRateLimited))
         {
-            IList<WalmartListing> pageListings = listings ?? await _listingService.GetPriceQuantityListingsAsync(account.Id, page, WalmartDefaults.PriceQuantityPageSize);
+            IList<WalmartListing> pageListings = listings ?? await _listingService.GetPriceQuantityListingsAsync(account.Id, lastListingId, WalmartDefaults.PriceQuantityPageSize);
             if (!pageListings.Any())
                 break;
 
-            page = pageListings.Max(listing => listing.Id);
+            lastListingId = pageListings.Max(listing => listing.Id);
 
             IList<Product> products = await _productService.GetProductsByIdsAsync(pageListings.Select(listing => listing.ProductId).Distinct().ToArray());
             var productsById = products.ToDictionary(product => product.Id);
@@ -128,24 +129,24 @@ public partial class WalmartManager
                             }
                         };
 
-                        WalmartResponse<JToken> response = await _walmartHttpClient.UpdatePriceAsync(account, priceRequest);
-                        PriceUpdateResponse apiResponse = response.IsSuccess ? PriceUpdateResponse.Parse(response.Data) : null;
+                        WalmartResponse<JToken> priceResponse = await _walmartHttpClient.UpdatePriceAsync(account, priceRequest);
+                        PriceUpdateResponse apiResponse = priceResponse.IsSuccess ? PriceUpdateResponse.Parse(priceResponse.Data) : null;
                         ApiError firstError = apiResponse?.Errors?.FirstOrDefault();
 
-                        if (response.IsSuccess && firstError is null)
+                        if (priceResponse.IsSuccess && firstError is null)
                         {
                             listing.LastPrice = price;
                             priceSucceeded++;
-                            if (response.RateLimitRemaining == 0)
+                            if (priceResponse.RateLimitRemaining == 0)
                                 pricingRateLimited = true;
                         }
-                        else if (response.StatusCode == 429)
+                        else if (priceResponse.StatusCode == (int)HttpStatusCode.TooManyRequests)
                         {
                             pricingRateLimited = true;
                             pendingCount++;
                             listingPending = true;
                         }
-                        else if (response.StatusCode == 404)
+                        else if (priceResponse.StatusCode == (int)HttpStatusCode.NotFound)
                         {
                             listingMissing = true;
                         }
@@ -153,7 +154,7 @@ public partial class WalmartManager
                         {
                             listingFailed = true;
                             var errorText = firstError is null
-                                ? response.Error
+                                ? priceResponse.Error
                                 : $@"{firstError.Code}: {firstError.Description}".Trim();
                             listing.LastPrice = null;
                             listing.LastError = CommonHelper.EnsureMaximumLength($@"{G(new byte[16]
@@ -161,12 +162,12 @@ public partial class WalmartManager
                                 82, 30, 118, 2, 233, 206, 251, 1, 90, 130,
                                 201, 2, 2, 35, 131, 1
                             }, new byte[8] { 16, 235, 32, 150, 141, 169, 211, 163 }, 1, 128)}{errorText}", 4000, null);
-                            await _logService.LogAsync(account, WalmartLogType.PriceQuantity, WalmartLogLevel.Error, $@"{G(new byte[8] { 232, 214, 51, 2, 201, 208, 123, 2 }, new byte[8] { 185, 236, 162, 78, 133, 183, 253, 222 }, 1, 78)}{listing.Sku}{G(new byte[12] { 128, 44, 88, 2, 196, 205, 95, 2, 170, 157, 125, 2 }, new byte[8] { 165, 199, 191, 39, 148, 248, 164, 133 }, 1, 134)}{errorText}", response.FormatDetails(), 0, listing.ProductId, listing.Sku);
+                            await _logService.LogAsync(account, WalmartLogType.PriceQuantity, WalmartLogLevel.Error, $@"{G(new byte[8] { 232, 214, 51, 2, 201, 208, 123, 2 }, new byte[8] { 185, 236, 162, 78, 133, 183, 253, 222 }, 1, 78)}{listing.Sku}{G(new byte[12] { 128, 44, 88, 2, 196, 205, 95, 2, 170, 157, 125, 2 }, new byte[8] { 165, 199, 191, 39, 148, 248, 164, 133 }, 1, 134)}{errorText}", priceResponse.FormatDetails(), 0, listing.ProductId, listing.Sku);
                         }
 
                         if (listingMissing)
                         {
-                            await MarkListingNotFoundAsync(account, listing, response.FormatDetails());
+                            await MarkListingNotFoundAsync(account, listing, priceResponse.FormatDetails());
                             result.Failed++;
                             continue;
                         }
@@ -184,20 +185,20 @@ public partial class WalmartManager
                             }
                         };
 
-                        WalmartResponse<InventoryResponse> response2 = await _walmartHttpClient.UpdateInventoryAsync(account, inventoryRequest);
-                        if (response2.IsSuccess)
+                        WalmartResponse<InventoryResponse> inventoryResponse = await _walmartHttpClient.UpdateInventoryAsync(account, inventoryRequest);
+                        if (inventoryResponse.IsSuccess)
                         {
                             listing.LastQuantity = quantity;
                             quantitySucceeded++;
                         }
-                        else if (response2.StatusCode == 429)
+                        else if (inventoryResponse.StatusCode == (int)HttpStatusCode.TooManyRequests)
                         {
                             inventoryRateLimited = true;
                             listingPending = true;
                         }
-                        else if (response2.StatusCode == 404)
+                        else if (inventoryResponse.StatusCode == (int)HttpStatusCode.NotFound)
                         {
-                            await MarkListingNotFoundAsync(account, listing, response2.FormatDetails());
+                            await MarkListingNotFoundAsync(account, listing, inventoryResponse.FormatDetails());
                             result.Failed++;
                             continue;
                         }
@@ -217,8 +218,8 @@ public partial class WalmartManager
                                 210, 2, 26, 209, 100, 3, 225, 82, 200, 3,
                                 244, 181, 239, 2, 128, 218, 144, 0, 122, 69,
                                 202, 0
-                            }, new byte[8] { 137, 28, 43, 53, 49, 144, 10, 243 }, 1, 142)}{response2.Error}", 4000, null);
-                            await _logService.LogAsync(account, WalmartLogType.PriceQuantity, WalmartLogLevel.Error, $"{G(new byte[8] { 126, 125, 57, 3, 59, 40, 34, 3 }, new byte[8] { 29, 77, 26, 79, 73, 82, 120, 175 }, 1, 161)}{listing.Sku}{G(new byte[12] { 137, 86, 180, 3, 79, 42, 17, 3, 170, 121, 22, 3 }, new byte[8] { 234, 182, 180, 231, 160, 1, 169, 232 }, 1, 164)}{response2.Error}", response2.FormatDetails(), 0, listing.ProductId, listing.Sku);
+                            }, new byte[8] { 137, 28, 43, 53, 49, 144, 10, 243 }, 1, 142)}{inventoryResponse.Error}", 4000, null);
+                            await _logService.LogAsync(account, WalmartLogType.PriceQuantity, WalmartLogLevel.Error, $"{G(new byte[8] { 126, 125, 57, 3, 59, 40, 34, 3 }, new byte[8] { 29, 77, 26, 79, 73, 82, 120, 175 }, 1, 161)}{listing.Sku}{G(new byte[12] { 137, 86, 180, 3, 79, 42, 17, 3, 170, 121, 22, 3 }, new byte[8] { 234, 182, 180, 231, 160, 1, 169, 232 }, 1, 164)}{inventoryResponse.Error}", inventoryResponse.FormatDetails(), 0, listing.ProductId, listing.Sku);
                         }
                     }
 
@@ -246,9 +247,9 @@ public partial class WalmartManager
         }
 
         if (!string.IsNullOrEmpty(priceAlert)
-            && (!_rateLimitUntil.TryGetValue(account.Id, out var lastAlert) || lastAlert < DateTime.UtcNow.AddDays(-1)))
+            && (!_priceAlertLoggedUtc.TryGetValue(account.Id, out var lastAlert) || lastAlert < DateTime.UtcNow.AddDays(-1)))
         {
-            _rateLimitUntil[account.Id] = DateTime.UtcNow;
+            _priceAlertLoggedUtc[account.Id] = DateTime.UtcNow;
             await _logService.LogAsync(account, WalmartLogType.PriceQuantity, WalmartLogLevel.Warning, priceAlert);
         }
 

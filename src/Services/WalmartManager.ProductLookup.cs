@@ -22,31 +22,31 @@ public partial class WalmartManager
         switch (account.ProductKey)
         {
             case ProductKey.Gtin:
-                matchedProduct = await _productRepository.Table.Where(query => !query.Deleted && query.Gtin == key)
-                    .OrderBy(query => query.Id)
+                matchedProduct = await _productRepository.Table.Where(product => !product.Deleted && product.Gtin == key)
+                    .OrderBy(product => product.Id)
                     .FirstOrDefaultAsync();
 
                 if (!IsSupportedWalmartProduct(matchedProduct))
                 {
                     matchedCombination =
-                        await _productAttributeCombinationRepository.Table.Where(query =>
-                                query.Gtin == key)
-                            .OrderBy(query => query.Id)
+                        await _productAttributeCombinationRepository.Table.Where(combination =>
+                                combination.Gtin == key)
+                            .OrderBy(combination => combination.Id)
                             .FirstOrDefaultAsync();
                 }
                 break;
             case ProductKey.ManufacturerPartNumber:
-                matchedProduct = await _productRepository.Table.Where(query =>
-                        !query.Deleted && query.ManufacturerPartNumber == key)
-                    .OrderBy(query => query.Id)
+                matchedProduct = await _productRepository.Table.Where(product =>
+                        !product.Deleted && product.ManufacturerPartNumber == key)
+                    .OrderBy(product => product.Id)
                     .FirstOrDefaultAsync();
 
                 if (!IsSupportedWalmartProduct(matchedProduct))
                 {
                     matchedCombination =
-                        await _productAttributeCombinationRepository.Table.Where(query =>
-                                query.ManufacturerPartNumber == key)
-                            .OrderBy(query => query.Id)
+                        await _productAttributeCombinationRepository.Table.Where(combination =>
+                                combination.ManufacturerPartNumber == key)
+                            .OrderBy(combination => combination.Id)
                             .FirstOrDefaultAsync();
                 }
                 break;
@@ -89,17 +89,17 @@ public partial class WalmartManager
         var delimiterIndex = key.LastIndexOf('-');
 
         if (delimiterIndex > 0 && int.TryParse(key.Substring(delimiterIndex + 1), NumberStyles.Integer,
-                CultureInfo.InvariantCulture, out var combinationId2))
+                CultureInfo.InvariantCulture, out var suffixCombinationId))
         {
-            var (matchedProduct2, _) = await FindProductByKeyAsync(account, key.Substring(0, delimiterIndex));
+            var (baseProduct, _) = await FindProductByKeyAsync(account, key.Substring(0, delimiterIndex));
 
-            if (matchedProduct2 is not null)
+            if (baseProduct is not null)
             {
                 matchedCombination =
-                    await _productAttributeService.GetProductAttributeCombinationByIdAsync(combinationId2);
+                    await _productAttributeService.GetProductAttributeCombinationByIdAsync(suffixCombinationId);
 
-                if (matchedProduct2.Id == matchedCombination?.ProductId)
-                    return (matchedProduct2, matchedCombination);
+                if (baseProduct.Id == matchedCombination?.ProductId)
+                    return (baseProduct, matchedCombination);
             }
         }
 

@@ -319,9 +319,9 @@ public partial class WalmartManager
 
         foreach (var candidate in candidates.Distinct())
         {
-            var product = await FindProductByKeyAsync(account, candidate);
-            if (product.product != null)
-                return product;
+            var match = await FindProductByKeyAsync(account, candidate);
+            if (match.product != null)
+                return match;
         }
 
         return (null, null);

@@ -24,14 +24,14 @@ public partial class WalmartManager
 {
     private static readonly SemaphoreSlim _importLock = new(1, 1);
     private static readonly SemaphoreSlim _listingLock = new(1, 1);
-    private static readonly SemaphoreSlim _feedPollLock = new(1, 1);
-    private static readonly ConcurrentDictionary<int, DateTime> _rateLimitUntil = new();
-    private static readonly SemaphoreSlim _runLock = new(1, 1);
+    private static readonly SemaphoreSlim _priceQuantityLock = new(1, 1);
+    private static readonly ConcurrentDictionary<int, DateTime> _priceAlertLoggedUtc = new();
+    private static readonly SemaphoreSlim _trackingLock = new(1, 1);
 
     public virtual async Task<WalmartRunResult> SendTrackingAsync(int? accountId = null, bool waitForRun = false)
     {
         var result = new WalmartRunResult();
-        if (!await _runLock.WaitAsync(waitForRun ? WalmartDefaults.ManualRunWait : TimeSpan.Zero))
+        if (!await _trackingLock.WaitAsync(waitForRun ? WalmartDefaults.ManualRunWait : TimeSpan.Zero))
         {
             result.IsBusy = true;
             return result;
@@ -86,7 +86,7 @@ public partial class WalmartManager
         }
         finally
         {
-            _runLock.Release();
+            _trackingLock.Release();
         }
 
         return result;
@@ -106,7 +106,7 @@ public partial class WalmartManager
         var eligible = records.Where(record => record.OrderId > 0 && record.TrackingStatus != WalmartTrackingStatus.NotReady).Take(WalmartDefaults.MaxRowsPerAdminRequest).ToList();
         result.Skipped = recordIds.Count - eligible.Count;
 
-        if (!await _runLock.WaitAsync(WalmartDefaults.ManualRunWait))
+        if (!await _trackingLock.WaitAsync(WalmartDefaults.ManualRunWait))
         {
             result.IsBusy = true;
             return result;
@@ -152,15 +152,15 @@ public partial class WalmartManager
         }
         finally
         {
-            _runLock.Release();
+            _trackingLock.Release();
         }
 
         return result;
     }
 
-    internal static string BuildListingKey(WalmartListing other)
+    internal static string BuildListingKey(WalmartListing listing)
     {
-        return $"{other.ProductId}{(other.CombinationId > 0 ? $":{other.CombinationId}" : string.Empty)}";
+        return $"{listing.ProductId}{(listing.CombinationId > 0 ? $":{listing.CombinationId}" : string.Empty)}";
     }
 
     internal static bool IsSupportedWalmartProduct(Product product)

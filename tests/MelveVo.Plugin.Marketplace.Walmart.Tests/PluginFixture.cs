@@ -51,9 +51,9 @@ public sealed class PluginFixture : IAsyncDisposable
         fixture.Root = services.BuildServiceProvider();
         fixture.Scope = fixture.Root.CreateScope();
 
-        //each fixture starts with account ids from 1: forget the rate limits of earlier ones
+        //each fixture starts with account ids from 1: forget the price alerts of earlier ones
         ((ConcurrentDictionary<int, DateTime>)typeof(WalmartManager)
-            .GetField("_rateLimitUntil", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            .GetField("_priceAlertLoggedUtc", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 
         await fixture.Repo<Language>().InsertAsync(new Language { Name = "English", LanguageCulture = "en-US", Published = true });
         await fixture.Repo<Store>().InsertAsync(new Store { Name = "Store", Url = "http://localhost/" });
