@@ -305,7 +305,7 @@ public class WalmartDefaults
     /// </summary>
     public static int MaxRowsPerAdminRequest => 50;
     /// <summary>
-    /// Gets the shipping method keyword marking products shipped by pound
+    /// Gets the system keyword of the pound weight measure
     /// </summary>
     public static string PoundSystemKeyword => "pound";
     /// <summary>
@@ -630,7 +630,7 @@ public class WalmartDefaults
         "UNSUPPORTED_DELIVERY_MODE"
     ];
     /// <summary>
-    /// Gets the delay between payment status checks
+    /// Gets the delays before the next attempt of a failed listing upload or tracking send
     /// </summary>
     public static TimeSpan[] RetryDelays { get; } =
     [
@@ -646,7 +646,7 @@ public class WalmartDefaults
     ];
 
     /// <summary>
-    /// Gets the characters dividing a raw item publish status into one entry per marketplace
+    /// Gets the characters dividing the carrier mapping into lines
     /// </summary>
     public static char[] LineSeparators { get; } = ['\r', '\n'];
 

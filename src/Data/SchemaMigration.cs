@@ -7,7 +7,7 @@ using MelveVo.Plugin.Marketplace.Walmart.Domain;
 namespace MelveVo.Plugin.Marketplace.Walmart.Data;
 
 /// <summary>
-/// Base schema: the ZENDATRA_WalmartMarketplace_* tables and their indexes.
+/// Base schema: the tables of the plug-in's entities and their ZENDATRA_WalmartMarketplace_* indexes.
 /// </summary>
 [NopMigration("2026/10/12 12:00:00:0000000", "MelveVo.WalmartMarketplace base schema", MigrationProcessType.Installation)]
 public class SchemaMigration : Migration
@@ -42,7 +42,7 @@ public class SchemaMigration : Migration
     /// <summary>
     /// Listing (accountId|statusId) index.
     /// </summary>
-    private const string ACCOUNT_ID_STATUS_ID_UNIQUE_INDEX_NAME = "IX_ZENDATRA_WalmartMarketplace_Listing_AccountId_StatusId";
+    private const string ACCOUNT_ID_STATUS_ID_INDEX_NAME = "IX_ZENDATRA_WalmartMarketplace_Listing_AccountId_StatusId";
     /// <summary>
     /// Listing (productId) index.
     /// </summary>
@@ -80,15 +80,15 @@ public class SchemaMigration : Migration
     /// <summary>
     /// Log (orderId) index.
     /// </summary>
-    private const string ORDER_ID_INDEX_NAME_2 = "IX_ZENDATRA_WalmartMarketplace_Log_OrderId";
+    private const string LOG_ORDER_ID_INDEX_NAME = "IX_ZENDATRA_WalmartMarketplace_Log_OrderId";
     /// <summary>
     /// Log (productId) index.
     /// </summary>
-    private const string PRODUCT_ID_INDEX_NAME_2 = "IX_ZENDATRA_WalmartMarketplace_Log_ProductId";
+    private const string LOG_PRODUCT_ID_INDEX_NAME = "IX_ZENDATRA_WalmartMarketplace_Log_ProductId";
 
     #endregion
 
-    void CreateIndex(string tableName, string indexName, bool unqiue, params string[] columnNames)
+    void CreateIndex(string tableName, string indexName, bool unique, params string[] columnNames)
     {
         if (Schema.Table(tableName).Index(indexName).Exists())
             return;
@@ -97,7 +97,7 @@ public class SchemaMigration : Migration
         foreach (var columnName in columnNames)
             createIndex.OnColumn(columnName).Ascending();
 
-        if (unqiue)
+        if (unique)
             createIndex.WithOptions().Unique().WithOptions().NonClustered();
         else
             createIndex.WithOptions().NonClustered();
@@ -116,7 +116,7 @@ public class SchemaMigration : Migration
         if (!Schema.Table(nameof(WalmartLog)).Column(nameof(WalmartLog.Id)).Exists())
             Create.TableFor<WalmartLog>();
 
-        CreateIndex(nameof(WalmartListing), ACCOUNT_ID_STATUS_ID_UNIQUE_INDEX_NAME, false, nameof(WalmartListing.AccountId), nameof(WalmartListing.StatusId));
+        CreateIndex(nameof(WalmartListing), ACCOUNT_ID_STATUS_ID_INDEX_NAME, false, nameof(WalmartListing.AccountId), nameof(WalmartListing.StatusId));
         CreateIndex(nameof(WalmartListing), ACCOUNT_ID_SKU_INDEX_NAME, false, nameof(WalmartListing.AccountId), nameof(WalmartListing.Sku));
         CreateIndex(nameof(WalmartListing), PRODUCT_ID_INDEX_NAME, false, nameof(WalmartListing.ProductId));
         CreateIndex(nameof(WalmartListing), FEED_ID_INDEX_NAME, false, nameof(WalmartListing.FeedId));
@@ -138,8 +138,8 @@ public class SchemaMigration : Migration
                 .WithOptions().NonClustered();
         }
 
-        CreateIndex(nameof(WalmartLog), ORDER_ID_INDEX_NAME_2, false, nameof(WalmartLog.OrderId));
-        CreateIndex(nameof(WalmartLog), PRODUCT_ID_INDEX_NAME_2, false, nameof(WalmartLog.ProductId));
+        CreateIndex(nameof(WalmartLog), LOG_ORDER_ID_INDEX_NAME, false, nameof(WalmartLog.OrderId));
+        CreateIndex(nameof(WalmartLog), LOG_PRODUCT_ID_INDEX_NAME, false, nameof(WalmartLog.ProductId));
     }
 
     public override void Down()

@@ -43,7 +43,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
 
         #endregion
 
-        #region Utils
+        #region Utilities
 
         /// <summary>
         /// Gets the identifying value configured by the account for a product
@@ -169,9 +169,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
         /// </summary>
         public virtual string GetGtin(Product product, ProductAttributeCombination combination = null)
         {
-            var source = combination != null ? combination.Gtin : product?.Gtin;
-
-            return NormalizeGtin(source);
+            return NormalizeGtin(combination != null ? combination.Gtin : product?.Gtin);
         }
 
         /// <summary>
@@ -204,7 +202,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
         /// <summary>
         /// Gets the marketplace price for a product or combination
         /// </summary>
-        public virtual async Task<(decimal? price, string warning)> GetPriceAsync(
+        public virtual async Task<(decimal? price, string error)> GetPriceAsync(
             WalmartAccount account, Currency usdCurrency, Product product, ProductAttributeCombination combination)
         {
             if (product == null)

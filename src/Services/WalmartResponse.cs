@@ -111,8 +111,7 @@ namespace MelveVo.Plugin.Marketplace.Walmart.Services
         {
             try
             {
-                var token = JsonConvert.DeserializeObject<JToken>(json, WalmartHttpClient.SerializerSettings);
-                return token?.ToString(Formatting.Indented) ?? json;
+                return JsonConvert.DeserializeObject<JToken>(json, WalmartHttpClient.SerializerSettings)?.ToString(Formatting.Indented) ?? json;
             }
             catch
             {
