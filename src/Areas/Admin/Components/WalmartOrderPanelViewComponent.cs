@@ -124,7 +124,7 @@ public class WalmartOrderPanelViewComponent : NopViewComponent
             LogCount = await _logService.CountByOrderAsync(order.OrderId)
         };
 
-        ViewBag.HasMarketplaceLicense = await _genericAttributeService.GetAttributeAsync<bool>(await _workContext.GetCurrentCustomerAsync(),
+        ViewBag.HideBlock = await _genericAttributeService.GetAttributeAsync<bool>(await _workContext.GetCurrentCustomerAsync(),
             WalmartDefaults.HideOrderBlock);
 
         return View(WalmartDefaults.OrderPanelViewPath, model);

@@ -127,7 +127,7 @@ public class WalmartProductPanelViewComponent : NopViewComponent
             model.Accounts.Add(accountModel);
         }
 
-        ViewBag.HasMarketplaceLicense =
+        ViewBag.HideBlock =
             await _genericAttributeService.GetAttributeAsync<bool>(await _workContext.GetCurrentCustomerAsync(), WalmartDefaults.HideProductBlock);
 
         return View(WalmartDefaults.ProductPanelViewPath, model);
